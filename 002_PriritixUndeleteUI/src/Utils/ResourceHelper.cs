@@ -1,0 +1,12 @@
+using System;
+using Zalvodor.ResourceHelpers;
+
+namespace Priritix.Undelete.UI.Utils
+{
+    public class ResourceHelper
+    {
+        public void GetDiskHealthResource(UInt32 id)
+        {
+        }
+    }
+}

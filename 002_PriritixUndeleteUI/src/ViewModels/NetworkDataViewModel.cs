@@ -1,0 +1,20 @@
+using System.Net.NetworkInformation;
+using System.Windows;
+using Priritix.Undelete.UI.DataInterface;
+using Priritix.Undelete.UI.Framework;
+
+namespace Priritix.Undelete.UI.ViewModels
+{
+    //Eventhandler delegate
+    public delegate void NetworkResourceLoadedHandler(object sender, NetworkResourceLoadedEventArg e);
+
+    public enum NetworkShareState
+    {
+        /// <summary>
+        /// Loading comes first, so it is the default value (0) before any result is known.
+        /// </summary>
+        Loading,
+        Normal,
+        NoShares
+    }
+}
