@@ -70,7 +70,8 @@ namespace Undelete.API {
     }
 
     /// <summary>
-    /// Values must match the numbers reported in UndeleteLicenseData.UDEdition.
+    /// Home to None match the numbers reported in UndeleteLicenseData.UDEdition; the editions from
+    /// Free on are the program's own and are mapped from UDEdition by RequestGetProductData.
     /// </summary>
     public enum UndeleteEdition {
         Home = 1,
@@ -78,7 +79,13 @@ namespace Undelete.API {
         Server = 3,
         Client = 4,
         BadLicense = 5,
-        None = 6
+        None = 6,
+        Free = 7,
+        Recover_1 = 8,
+        Recover_2 = 9,
+        ClientViewer = 10,
+        TrialWithMonitoring = 11,
+        Enterprise = 12
     }
 
     /// <summary>

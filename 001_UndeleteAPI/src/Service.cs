@@ -10,8 +10,6 @@ using System.Threading;
 using System.Runtime.InteropServices;
 using System.Security.AccessControl;
 using System.Text.RegularExpressions;
-using Undelete.Common.Win32.Access;
-using Undelete.Common.Win32.Registry;
 
 namespace Undelete.API
 {
@@ -833,6 +831,7 @@ namespace Undelete.API
                     HandleGetVersionHostoryCallType(datastruct);
                     break;
                 case CallType.AddApplicationExtensions:
+                case CallType.SetApplicationExtensionListCallType:
                     HandleAddApplicationExtensions(datastruct);
                     break;
                 case CallType.GetApplicationExtensionList:

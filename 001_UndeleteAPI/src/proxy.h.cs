@@ -135,15 +135,15 @@ namespace Undelete.API
       // requests for the same machine.
       String ip = Service.GetComputerNameForProperty(computerName); //to ensure that the digdeeper associated call comes somthing that can be associated with an agnet
 
-      if (Input.uiCallNumber == (UInt32)CallType.TYPE_SEARCH_DELETED_FILES_DIGDEEPER)
+      if (Input.uiCallNumber == (UInt32)CallType.UEGetDeletedFilesCallType)
       {
         // Records this deep search as the active one for the machine, keyed by its operation
         // handle.
         Service.m_htDigDeeperJobHandleTable[Input.uiOperationHandle] = ip;
       }
-      else if (Input.uiCallNumber == (UInt32)CallType.TYPE_SEARCH_FREE_SPACE ||
-        Input.uiCallNumber == (UInt32)CallType.TYPE_RESTORE_EX ||
-        Input.uiCallNumber == (UInt32)CallType.TYPE_RESTORE)
+      else if (Input.uiCallNumber == (UInt32)CallType.UEGetDeletedFilesCallType ||
+        Input.uiCallNumber == (UInt32)CallType.UEUndeleteFilesCallType ||
+        Input.uiCallNumber == (UInt32)CallType.RescueFileCallType)
       {
         bool found = false;
         UInt32 key = 0;
