@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -19,6 +18,7 @@ using Priritix.Undelete.UI.ViewModels;
 using Priritix.Undelete.UI.Views;
 using Undelete.API;
 using KeyEventArgs = System.Windows.Input.KeyEventArgs;
+using ProductData = Priritix.Undelete.UI.ViewModels.ProductData;
 
 namespace Priritix.Undelete.UI
 {

@@ -33,45 +33,45 @@ namespace Priritix.Undelete.UI.DataInterface
         {
         }
 
-        public DeletedFileInfo(uint opId, string computer, string name, DateTime dateMod, string typ, string file_sz,
-                               string orig, DateTime dateDeleted, string deleter, string owner, ulong uDate,
-                               string recoveryBinDir, uint state, int numVersions, string fullParentDir,
-                               uint entry = 0, uint record = 0, string fileSystem = "", bool fromFreeSpace = false,
-                               bool fromVersionWindow = false, int versionNumber = 0)
+        public DeletedFileInfo(uint opHandle, string computerName, string name, DateTime modifyDate, string type, string size,
+                               string originalLocation, DateTime deleteDate, string deletedBy, string ownedBy, ulong timeDeletedMSecs,
+                               string recoveryBinDirectory, uint fileState, int numVersions, string fullParentDirectory,
+                               uint lFileEntryNumber = 0, uint lFileRecordNumber = 0, string fileSystemType = "", bool isFreeSpace = false,
+                               bool isVersion = false, int version = 0)
         {
-            OpId = opId;
-            ComputerName = computer;
+            OpId = opHandle;
+            ComputerName = computerName;
             Name = name;
             Extension = Path.GetExtension(name);
-            DateModified = dateMod;
+            DateModified = modifyDate;
             // Path.GetExtension keeps the leading dot, hence Substring(1); "report.docx" with no
-            // type gives "DOCX". With no extension, typ is kept as given.
-            FileType = (string.IsNullOrWhiteSpace(typ) || typ == "Unknown") & !string.IsNullOrEmpty(Extension)
+            // type gives "DOCX". With no extension, type is kept as given.
+            FileType = (string.IsNullOrWhiteSpace(type) || type == "Unknown") & !string.IsNullOrEmpty(Extension)
                            ? Extension.Substring(1).ToUpper()
-                           : typ;
-            OriginalLocation = orig;
-            DateDeleted = dateDeleted;
-            DeletedBy = deleter;
-            OwnedBy = owner;
-            uDeleteDate = uDate;
-            RecoveryBinDirectory = recoveryBinDir;
-            FileState = state;
-            FileEntryNumber = entry;
-            FileRecordNumber = record;
-            FileSystemType = fileSystem;
-            FullParentDirectory = fullParentDir;
-            IsFromFreeSpace = fromFreeSpace;
+                           : type;
+            OriginalLocation = originalLocation;
+            DateDeleted = deleteDate;
+            DeletedBy = deletedBy;
+            OwnedBy = ownedBy;
+            uDeleteDate = timeDeletedMSecs;
+            RecoveryBinDirectory = recoveryBinDirectory;
+            FileState = fileState;
+            FileEntryNumber = lFileEntryNumber;
+            FileRecordNumber = lFileRecordNumber;
+            FileSystemType = fileSystemType;
+            FullParentDirectory = fullParentDirectory;
+            IsFromFreeSpace = isFreeSpace;
 
             // The suffix match is case-sensitive. "kb" matches nothing, so parsing fails and the
             // size becomes 0.
-            ulong multp = file_sz.EndsWith ("KB") ? (ulong) 1024 :
-                file_sz.EndsWith ("MB") ? (ulong) (1024 * 1024) :
-                file_sz.EndsWith ("GB") ? (ulong) (1024 * 1024 * 1024) :
-                file_sz.EndsWith("TB") ? (ulong) 1024 * (1024 * 1024 * 1024) : 1;
+            ulong multp = size.EndsWith ("KB") ? (ulong) 1024 :
+                size.EndsWith ("MB") ? (ulong) (1024 * 1024) :
+                size.EndsWith ("GB") ? (ulong) (1024 * 1024 * 1024) :
+                size.EndsWith("TB") ? (ulong) 1024 * (1024 * 1024 * 1024) : 1;
 
             // Trailing spaces and thousands separators are accepted, so "12 KB" becomes 12 * 1024
             // = 12288 and "1,024" becomes 1024.
-            string fileSz = multp > 1 ? file_sz.Substring (0, file_sz.Length - 2) : file_sz;
+            string fileSz = multp > 1 ? size.Substring (0, size.Length - 2) : size;
             // Any text that does not parse, including a blank one, gives a size of 0.
             if (!ulong.TryParse(@fileSz, NumberStyles.Number, CultureInfo.InvariantCulture, out FileSize))
             {
@@ -81,8 +81,8 @@ namespace Priritix.Undelete.UI.DataInterface
             FileSize = (ulong) ((double) multp*(double) FileSize);
 
             NumVersions = numVersions;
-            IsFromVersionWindow = fromVersionWindow;
-            VersionNumber = versionNumber;
+            IsFromVersionWindow = isVersion;
+            VersionNumber = version;
         }
 
         /// <summary>

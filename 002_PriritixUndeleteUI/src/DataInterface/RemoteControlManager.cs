@@ -7,9 +7,6 @@ using Undelete.API;
 
 namespace Priritix.Undelete.UI.DataInterface
 {
-  public delegate void InitialConnectionHandler(RemoteControlManager sender, RemoteConnectArgs e);
-  public delegate void ChangeComputerHandler(RemoteControlManager sender, EventArgs e);
-
   /// <summary>
   /// Switches the UI between the local computer and a remote one. A switch succeeds only if the
   /// product-data request to the remote computer returns a valid licence. When access is denied,

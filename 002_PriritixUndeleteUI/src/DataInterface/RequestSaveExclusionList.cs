@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Undelete.API;
-using Priritix.Undelete.UI.Config;
 
 namespace Priritix.Undelete.UI.DataInterface
 {

@@ -1,5 +1,4 @@
 using Undelete.API;
-using Priritix.Undelete.UI.Config;
 
 namespace Priritix.Undelete.UI.DataInterface
 {

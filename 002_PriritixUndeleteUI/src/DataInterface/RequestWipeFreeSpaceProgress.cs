@@ -1,7 +1,6 @@
 using System;
 using Undelete.API;
 using System.Runtime.InteropServices;
-using Priritix.Undelete.UI.Config;
 
 namespace Priritix.Undelete.UI.DataInterface
 {

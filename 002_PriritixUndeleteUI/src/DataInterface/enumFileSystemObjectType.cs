@@ -50,7 +50,7 @@ namespace Priritix.Undelete.UI.DataInterface
     #endregion
 
     /// <summary>
-    /// Values are implicit, Success is 0 through Failure at 4, so inserting a member shifts every
+    /// Values are implicit, Success is 0 through TrialExpired at 5, so inserting a member shifts every
     /// value after it.
     /// </summary>
     public enum ConnectionResult
@@ -59,6 +59,7 @@ namespace Priritix.Undelete.UI.DataInterface
         AccessDenied,
         BadLicense,
         BadLogin,
-        Failure
+        Failure,
+        TrialExpired
     }
 }

@@ -130,11 +130,8 @@ namespace Priritix.Undelete.UI.Utils
             MessageDialog.ShowDialog(heading: heading,
                                    message: message,
                                    details: null,
-                                   messageImage: MessageDialogImage.Warning,
-                                   buttons: MessageDialogButtons.Ok,
-                                   linkUrl: null,
-                                   linkLabel: null,
-                                   allowClose: false);
+                                   image: MessageDialogImage.Warning,
+                                   buttons: MessageDialogButtons.Ok);
         }
 
         public static void ShowError(string message, string details = null)
@@ -179,11 +176,8 @@ namespace Priritix.Undelete.UI.Utils
                                    heading: MessageDialog.DefaultTitle,
                                    message: message,
                                    details: details,
-                                   messageImage: MessageDialogImage.Error,
-                                   buttons: MessageDialogButtons.Ok,
-                                   linkUrl: null,
-                                   linkLabel: null,
-                                   allowClose: false);
+                                   image: MessageDialogImage.Error,
+                                   buttons: MessageDialogButtons.Ok);
 
             // Skipped if ShowDialog throws, which would then block every later exception dialog.
             --_numExceptionsDisplayed;

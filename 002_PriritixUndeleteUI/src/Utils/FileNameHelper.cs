@@ -1,4 +1,3 @@
-using Priritix.Undelete.UI.Framework.Path;
 using Priritix.Undelete.UI.ViewModels;
 using System;
 using System.IO;

@@ -1,5 +1,4 @@
 using System;
-using Zalvodor.ResourceHelpers;
 
 namespace Priritix.Undelete.UI.Utils
 {

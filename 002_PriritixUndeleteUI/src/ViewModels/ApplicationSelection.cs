@@ -1,6 +1,5 @@
 using Priritix.Undelete.UI.DataInterface;
 using Priritix.Undelete.UI.Framework;
-using Priritix.Undelete.UI.ViewModels.UndeleteService;
 
 namespace Priritix.Undelete.UI.ViewModels
 {

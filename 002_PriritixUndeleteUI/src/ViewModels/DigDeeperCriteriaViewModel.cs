@@ -5,7 +5,6 @@ namespace Priritix.Undelete.UI.ViewModels
     using Priritix.Undelete.UI.Contracts;
     using Priritix.Undelete.UI.DataInterface;
     using Priritix.Undelete.UI.Framework;
-    using Priritix.Undelete.UI.MVVMCommon;
     using Priritix.Undelete.UI.Properties;
     using Priritix.Undelete.UI.Utils;
 

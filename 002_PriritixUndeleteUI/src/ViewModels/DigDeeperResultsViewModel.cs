@@ -1,14 +1,12 @@
 namespace Priritix.Undelete.UI.ViewModels
 {
     using System;
-    using System.ComponentModel;
     using System.ComponentModel.Composition;
     using System.Linq;
 
     using Priritix.Undelete.UI.Contracts;
     using Priritix.Undelete.UI.DataInterface;
     using Priritix.Undelete.UI.Framework;
-    using Priritix.Undelete.UI.MVVMCommon;
     using Priritix.Undelete.UI.Properties;
     using Priritix.Undelete.UI.Utils;
 

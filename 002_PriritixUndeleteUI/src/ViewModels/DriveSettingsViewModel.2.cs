@@ -1,6 +1,4 @@
-using Priritix.Undelete.UI.ViewModels.UndeleteService;
 using Priritix.Undelete.UI.Framework;
-using Priritix.Undelete.UI.Utilities;
 
 namespace Priritix.Undelete.UI.ViewModels
 {
@@ -17,17 +15,5 @@ namespace Priritix.Undelete.UI.ViewModels
         FilesDeletedOnMacShares = 4,
         WipeFreeSpace = 5,
         SecureDelete = 6,
-    }
-
-    internal enum WipeStatus
-    {
-        /// <summary>
-        /// Unknown is 0, so a status that was never assigned reads as Unknown rather than as
-        /// NotWiping.
-        /// </summary>
-        Unknown = 0,
-        InProgress = 1,
-        InProgressOnAnotherDrive = 2,
-        NotWiping = 3,
     }
 }

@@ -1,5 +1,4 @@
 using System.Windows;
-using Priritix.Undelete.UI.ViewModels.UndeleteService;
 using Priritix.Undelete.UI.DataInterface;
 using Priritix.Undelete.UI.Framework; 
 

@@ -5,9 +5,6 @@ using Priritix.Undelete.UI.Framework;
 
 namespace Priritix.Undelete.UI.ViewModels
 {
-    //Eventhandler delegate
-    public delegate void NetworkResourceLoadedHandler(object sender, NetworkResourceLoadedEventArg e);
-
     public enum NetworkShareState
     {
         /// <summary>

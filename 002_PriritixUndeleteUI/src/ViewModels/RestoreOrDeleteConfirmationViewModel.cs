@@ -1,13 +1,9 @@
 using Priritix.Undelete.UI.Contracts;
-using Priritix.Undelete.UI.DataBridge;
 using Priritix.Undelete.UI.Framework;
 using Priritix.Undelete.UI.Properties;
-using Priritix.Undelete.UI.Windows.RestoreDelete;
 using System.ComponentModel.Composition;
 using System.Windows;
 using Microsoft.Win32;
-using Priritix.Undelete.UI.Windows;
-using Priritix.Undelete.UI.Logging;
 
 namespace Priritix.Undelete.UI.ViewModels
 {

@@ -1,8 +1,7 @@
 using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Input;
-using udcommon.UI;
-using Application = Priritix.Undelete.UI.Utility.Application;
+using Application = System.Windows.Application;
 using Window = System.Windows.Window;
 
 namespace Priritix.Undelete.UI.Views

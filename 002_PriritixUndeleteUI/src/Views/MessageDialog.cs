@@ -117,7 +117,7 @@ namespace Priritix.Undelete.UI.Views
 
             // set specific image
             messageDialog.DetailsExpander.Visibility = details != null ? Visibility.Visible : Visibility.Collapsed;
-            // At most one of the three images is visible; None hides all of them.
+            // At most one of the four images is visible; None hides all of them.
             messageDialog.ErrorImage.Visibility = image == MessageDialogImage.Error
                                                       ? Visibility.Visible
                                                       : Visibility.Collapsed;
@@ -127,6 +127,9 @@ namespace Priritix.Undelete.UI.Views
             messageDialog.InfoImage.Visibility = image == MessageDialogImage.Information
                                                      ? Visibility.Visible
                                                      : Visibility.Collapsed;
+            messageDialog.SuccessImage.Visibility = image == MessageDialogImage.Success
+                                                        ? Visibility.Visible
+                                                        : Visibility.Collapsed;
 
             // set buttons
             messageDialog.Button2.Visibility = buttons == MessageDialogButtons.OkCancel

@@ -14,7 +14,8 @@ namespace Priritix.Undelete.UI.Views
         None,
         Information,
         Warning,
-        Error
+        Error,
+        Success
     };
 
     /// <summary>

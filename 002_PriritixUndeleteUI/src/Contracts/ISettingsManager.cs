@@ -1,0 +1,6 @@
+namespace Priritix.Undelete.UI.Contracts
+{
+    public interface ISettingsManager
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Priritix.Interop
+{
+    /// <summary>
+    /// Win32 system error codes.
+    /// </summary>
+    public enum SystemErrorCode
+    {
+        None = 0
+    }
+}
