@@ -335,6 +335,12 @@ namespace Priritix.Undelete.UI
 			{
 				AccessibilityHelper.SetHighContrastTheme();
 			}
+			else
+			{
+				AccessibilityHelper.SetDefaultTheme();
+			}
+			// The system-event handler switches only when the setting differs from this one.
+			AccessibilityHelper.PrevHighContrast = AccessibilityHelper.HighContrast;
 		}
 
 		private void RequestData(bool isClientEdition, bool hasAdminPrivileges)
@@ -425,7 +431,7 @@ namespace Priritix.Undelete.UI
 
 		private string GetComputerName()
 		{
-			return "localhost";
+			return _hostName;
 		}
 
 		private void ShowUI(object sender, EventArgs eventArgs)
@@ -433,6 +439,32 @@ namespace Priritix.Undelete.UI
 			((DispatcherTimer)sender).Stop();
 			StartCheckServiceIsRunningTimer();
 			ShowHomeScreen();
+			ConnectToHost();
+		}
+
+		/// <summary>
+		/// With -Host naming another computer, the UI switches to it once the licence check of
+		/// that computer allows it; the settings then follow the new computer.
+		/// </summary>
+		private void ConnectToHost()
+		{
+			if (string.Equals(_hostName, AppConstants.LocalHost, StringComparison.OrdinalIgnoreCase))
+			{
+				return;
+			}
+
+			_undeleteMgr.RemoteControlManager.OnInitialConnection += (sender, args) =>
+			{
+				if (args.Result == ConnectionResult.Success)
+				{
+					_settingsManager.ConnectToComputer(args.NewComputer);
+				}
+				else
+				{
+					ErrorHandler.ShowError(string.Format(Strings.Error_FailedToConnectToService, args.NewComputer), args.Result.ToString());
+				}
+			};
+			_undeleteMgr.RemoteControlManager.ConnectToComputer(string.Empty, _hostName);
 		}
 
 		private void ShowHomeScreen()
@@ -446,7 +478,11 @@ namespace Priritix.Undelete.UI
 		private void InitUI()
 		{
 			PreloadShellView();
-			ShowHomeScreen();
+			// PreloadShellView stops short, with no main window, when loading settings failed.
+			if (_isStarted)
+			{
+				ShowUI(_requiredDataTimer, EventArgs.Empty);
+			}
 		}
 
 		private void PreloadShellView()

@@ -1,6 +1,7 @@
 using System.ComponentModel.Composition;
 using Priritix.Undelete.UI.Contracts;
 using Priritix.Undelete.UI.Framework;
+using Priritix.Undelete.UI.Properties;
 using Priritix.Undelete.UI.Utils;
 
 namespace Priritix.Undelete.UI.ViewModels
@@ -25,6 +26,16 @@ namespace Priritix.Undelete.UI.ViewModels
             // Settings can arrive after the window opened, and access can change with the computer.
             _settingsManager.Loaded += RefreshMainMenu;
             _settingsManager.MainMenuStateChanged += RefreshMainMenu;
+            NotifyOfPropertyChange(() => Title);
+        }
+
+        public string Title
+        {
+            get
+            {
+                string edition = _productData == null ? string.Empty : _productData.UndeleteEditionText;
+                return string.IsNullOrEmpty(edition) ? Strings.ProductName : Strings.ProductName + AppConstants.SpaceDashSpace + edition;
+            }
         }
 
         public string StatusLineText
@@ -54,7 +65,7 @@ namespace Priritix.Undelete.UI.ViewModels
             var home = (RecoverFilesViewModel)Container.Get<IHome>();
             home.ShowConnectToNetworkShareOnActivate = showConnectToNetworkShare;
             home.PrepareToBeShown();
-            ActivateItem(home);
+            Show(home);
         }
 
         public void ShowRecoverFiles()
@@ -64,12 +75,12 @@ namespace Priritix.Undelete.UI.ViewModels
 
         public void ShowDigDeeper()
         {
-            ActivateItem((IScreen)Container.Get<IDigDeeperResults>());
+            Show((IScreen)Container.Get<IDigDeeperResults>());
         }
 
         public void ShowChangeSettings()
         {
-            ActivateItem((IScreen)Container.Get<IChangeSettings>());
+            Show((IScreen)Container.Get<IChangeSettings>());
         }
 
         /// <summary>
@@ -93,7 +104,7 @@ namespace Priritix.Undelete.UI.ViewModels
         {
             var globalSettings = (GlobalSettingsViewModel)Container.Get<IGlobalSettings>();
             globalSettings.SelectedCategory = category;
-            ActivateItem(globalSettings);
+            Show(globalSettings);
         }
 
         public void EmptyAllRecoveryBins()
@@ -112,17 +123,15 @@ namespace Priritix.Undelete.UI.ViewModels
         }
 
         /// <summary>
-        /// Screens can be switched while the active screen is idle, that is not searching or
-        /// restoring.
+        /// Screens can be switched unless Dig Deeper is restoring files; it refreshes the menu when
+        /// a restore starts and ends.
         /// </summary>
         public bool CanNavigate
         {
             get
             {
-                var active = ActiveItem as IRestoreFileScreen;
-                var recoverFiles = ActiveItem as RecoverFilesViewModel;
                 var digDeeper = ActiveItem as DigDeeperResultsViewModel;
-                return active == null || (recoverFiles != null && recoverFiles.IsIdle) || (digDeeper != null && digDeeper.IsIdle);
+                return digDeeper == null || digDeeper.IsNotRestoring;
             }
         }
 
@@ -152,6 +161,12 @@ namespace Priritix.Undelete.UI.ViewModels
         public bool CanEmptyAllRecoveryBins
         {
             get { return CanNavigate && _settingsManager != null && !_settingsManager.IsSettingAccessDenied; }
+        }
+
+        private void Show(IScreen screen)
+        {
+            ActivateItem(screen);
+            RefreshMainMenu();
         }
 
         public void RefreshMainMenu()
