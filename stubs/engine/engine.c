@@ -1,5 +1,6 @@
-/* Stand-in for the Undelete engine (Undelete.API.Foundation.dll and the Undelete service), not the engine.
-   Built as Undelete.API.Foundation.dll.so so that Undelete.API can run on Linux in tests and examples.
+/* Stand-in for the Undelete engine (Undelete.API.Foundation.dll / UDRIDLL.dll), not the engine.
+   This file stands in for Undelete.API.Foundation.dll and the Undelete service behind it. Built as
+   Undelete.API.Foundation.dll.so so that Undelete.API can run on Linux in tests and examples.
    Wire contract: shared/engine-protocol.md (sections 1, 2, 3, 5) and undelete_abi.h.
 
    Every answer is computed from the request and from the folder named by UNDELETE_STANDIN_ROOT
@@ -224,14 +225,13 @@ typedef struct { char vol; char *rel; } Path; /* vol 0: rel is an absolute host 
 
 static int parse_path(Job *J, const char *s, Path *p)
 {
-  char *t = sdup(J, s ? s : ""), *rest = t, *close = strrchr(t, ')'), *open = NULL, *sv;
+  char *t = sdup(J, s ? s : ""), *rest = t, *label = t, *sv;
   size_t n = strlen(t);
   while (n && (t[n - 1] == '\\' || t[n - 1] == '/')) t[--n] = 0;
-  if (close) for (char *q = close; q > t;) if (*--q == '(') { open = q; break; }
+  while ((label = strchr(label, '(')) && !(isalpha((unsigned char)label[1]) && label[2] == ':' && label[3] == ')')) label++;
   p->vol = 0;
-  if (open && close > open + 1) {                       /* "Label (L:)\a\b" */
-    if (!isalpha((unsigned char)open[1]) || (close > open + 2 && open[2] != ':')) return -1;
-    p->vol = (char)toupper((unsigned char)open[1]); rest = close + 1;
+  if (label) {                                          /* "Label (L:)\a\b", "Label (L:):" */
+    p->vol = (char)toupper((unsigned char)label[1]); rest = label + 4;
     if (*rest == ':') rest++;
   } else if (isalpha((unsigned char)t[0]) && t[1] == ':') { /* "L:\a\b", "L:\/a/b" */
     p->vol = (char)toupper((unsigned char)t[0]); rest = t + 2;

@@ -1,7 +1,7 @@
-/* Stand-in for the Undelete remote installer (UDRIDLL.dll), not the installer.
-   Built as UDRIDLL.dll.so. The real one installs the product on other computers; this one only
-   remembers, for the life of the process, which computers it "installed" on, and answers
-   RemoteInstallEx from that and from its input. */
+/* Stand-in for the Undelete engine (Undelete.API.Foundation.dll / UDRIDLL.dll), not the engine.
+   This file stands in for the remote installer UDRIDLL.dll, built as UDRIDLL.dll.so. The real one
+   installs the product on other computers; this one only remembers, for the life of the process,
+   which computers it "installed" on, and answers RemoteInstallEx from that and from its input. */
 #include <pthread.h>
 #include <stdint.h>
 #include <stdlib.h>

@@ -34,12 +34,12 @@ public class BinTests
     public void BinFolders()
     {
         using var r = new Root("C");
-        r.Deleted("C/docs/sub", "a.txt", HourAgo);
+        r.Deleted("C/docs (2)/sub", "a.txt", HourAgo);
         r.Deleted("C/music", "b.mp3", HourAgo);
         List<string> Folders(string parent) => (List<string>)Run(cb => Service.StartGetDirectoryListCallType(
             new GetDirectoryListInputData { ComputerName = "", ParentDirectory = parent }, cb), Strings).Single().Data;
-        Assert.Equal(["docs", "music"], Folders("Local Disk (C:)"));
-        Assert.Equal(["sub"], Folders("Local Disk (C:)/DOCS"));
+        Assert.Equal(["docs (2)", "music"], Folders("Local Disk (C:)"));
+        Assert.Equal(["sub"], Folders("Local Disk (C:)/DOCS (2)"));
         Assert.Equal(3, Error(cb => Service.StartGetDirectoryListCallType(new GetDirectoryListInputData { ParentDirectory = @"Local Disk (C:)\nope" }, cb)));
     }
 
