@@ -311,6 +311,7 @@ static int ent_cmp(const void *a, const void *b)
 static int entries(Job *J, const char *dir, int kind, Ent **out)
 {
   DIR *d = opendir(dir); struct dirent *e; int n = 0, cap = 0; Ent *v = NULL;
+  *out = NULL;
   if (!d) return -1;
   while ((e = readdir(d))) {
     Ent x = {sdup(J, e->d_name), P(J, "%s/%s", dir, e->d_name), 0, {0}};
