@@ -683,6 +683,7 @@ namespace Priritix.Undelete.UI.ViewModels
         {
             IWindowManager windowManager = Container.Get<IWindowManager>();
             ConnectAsViewModel connectAsDialog = (ConnectAsViewModel)Container.Get<IConnectAs>();
+            connectAsDialog.PrepareToBeShown();
 
             windowManager.ShowDialog(connectAsDialog);
 

@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using Priritix.Undelete.UI.ViewModels;
+
+namespace Priritix.Undelete.UI.Views
+{
+	/// <summary>
+	/// Interaction logic for RecoverFilesView.xaml. Joins by hand what the binder cannot: the
+	/// overloaded restore methods behind RestoreButtonsPanelControl, the folder menu events, whose
+	/// handlers take the node, and the list's multiple selection.
+	/// </summary>
+	public partial class RecoverFilesView
+	{
+		private RecoverFilesViewModel _viewModel;
+		private bool _isLoaded;
+
+		public RecoverFilesView()
+		{
+			InitializeComponent();
+			Loaded += OnLoaded;
+		}
+
+		private void OnLoaded(object sender, RoutedEventArgs routedEventArgs)
+		{
+			// The view is cached and Loaded fires on every return to it; the handlers are added once.
+			if (_isLoaded)
+			{
+				return;
+			}
+			_isLoaded = true;
+			_viewModel = (RecoverFilesViewModel)DataContext;
+			_viewModel.UpdateDeletedFilesSelection += ViewModelOnUpdateDeletedFilesSelection;
+			deletedFilesListView.SelectionChanged += DeletedFilesListViewOnSelectionChanged;
+
+			// The panel's IsEnabled is bound to CanRestore, so these clicks cannot happen while the
+			// licence has expired.
+			RestoreButtonsPanel.RestoreToOriginalLocation.Click += (s, args) => _viewModel.RestoreToOriginalLocation();
+			RestoreButtonsPanel.RestoreSomewhereElse.Click += (s, args) => _viewModel.RestoreSomewhereElse();
+
+			directorySelection.RestoreFolder += _viewModel.RestoreFolder;
+			directorySelection.RestoreFolderSomewhereElse += _viewModel.RestoreFolderSomewhereElse;
+			directorySelection.DeleteFolder += _viewModel.DeleteFolder;
+			directorySelection.ExcludeFolder += _viewModel.ExcludeFolder;
+			directorySelection.DisconnectShare += _viewModel.DisconnectShare;
+			directorySelection.ReconnectShare += _viewModel.ReconnectToNetworkShare;
+		}
+
+		private void DeletedFilesListViewOnSelectionChanged(object sender, SelectionChangedEventArgs selectionChangedEventArgs)
+		{
+			var viewModels = new List<DeletedFileViewModel>();
+			foreach (var obj in deletedFilesListView.SelectedItems)
+			{
+				viewModels.Add((DeletedFileViewModel) obj);
+			}
+
+			_viewModel.SelectedDeletedFiles = viewModels;
+		}
+
+		private void ViewModelOnUpdateDeletedFilesSelection()
+		{
+			// SelectedItems cannot be edited in Single mode.
+			if (deletedFilesListView.SelectionMode != SelectionMode.Single)
+			{
+				deletedFilesListView.SelectionChanged -= DeletedFilesListViewOnSelectionChanged;
+				deletedFilesListView.SelectedItems.Clear();
+				foreach (var viewModel in _viewModel.SelectedDeletedFiles)
+				{
+					deletedFilesListView.SelectedItems.Add(viewModel);
+				}
+				deletedFilesListView.SelectionChanged += DeletedFilesListViewOnSelectionChanged;
+			}
+		}
+	}
+}
