@@ -16,6 +16,7 @@ namespace Priritix.Undelete.UI.Views
         /// never closed a second time.
         /// </summary>
         private bool _isClosed;
+        private FileVersionsViewModel _viewModel;
         #endregion
 
         #region Constructors
@@ -51,6 +52,12 @@ namespace Priritix.Undelete.UI.Views
         #region Methods
         private void OnLoaded()
         {
+            // Joined here, not by name: the binder re-reads Can<Method> only for a change of that
+            // one property, and the view model reports its changes as all properties changed.
+            _viewModel = (FileVersionsViewModel)DataContext;
+            RestoreVersionButton.Click += (sender, args) => _viewModel.RestoreVersion();
+            DeleteVersionButton.Click += (sender, args) => _viewModel.DeleteVersion();
+
             cancelButton.Click += (sender, args) =>
             {
                 CancelButtonOnClick();
