@@ -29,6 +29,9 @@ namespace Priritix.Undelete.UI.Views
 			TimeFrameComboBox.SelectedIndex = (int) _viewModel.SelectedTimeFilter;
 
 			SearchLocationComboBox.SelectionChanged += SearchLocationComboBoxSelectionChanged;
+			// As for the time frame: the item order is that of ApplicationSelection.
+			ApplicationComboBox.SelectionChanged += ApplicationComboBoxSelectionChanged;
+			ApplicationComboBox.SelectedIndex = (int) _viewModel.SelectedApplication;
 
 			Closed += (sender, args) => _isClosed = true;
 		}
@@ -48,6 +51,14 @@ namespace Priritix.Undelete.UI.Views
 			// No selection (-1) falls back to the first entry.
 			if (index < 0) index = 0;
 			_viewModel.SelectedSearchLocationIndex = index;
+			e.Handled = true;
+		}
+
+		private void ApplicationComboBoxSelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+		{
+			var index = ApplicationComboBox.SelectedIndex;
+			if (index < 0) index = 0;
+			_viewModel.SelectedApplication = (ApplicationSelection) index;
 			e.Handled = true;
 		}
 
