@@ -30,6 +30,7 @@ namespace Priritix.Undelete.UI.Views
 			{
 				OKButtonOnClick();
 			};
+			cancelButton.Click += (sender2, args2) => CloseWindow();
 
 			// Covers closing by other means, so a later CloseWindow does not close again.
 			ViewHelper.GetWindow(this).Closed += (sender, args) =>
