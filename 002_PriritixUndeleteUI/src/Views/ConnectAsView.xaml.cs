@@ -28,6 +28,7 @@ namespace Priritix.Undelete.UI.Views
             _viewModel = (ConnectAsViewModel)DataContext;
             PasswordBox.PasswordChanged += PasswordBoxPasswordChanged;
             connectButton.Click += (sender, args) => connectButtonOnClick();
+            cancelButton.Click += (sender, args) => CloseWindow();
             // Once the window closes by any route, a later CloseWindow does not close it again.
             ViewHelper.GetWindow(this).Closed += (sender, args) => _isClosed = true;
         }

@@ -28,6 +28,7 @@ namespace Priritix.Undelete.UI.Views
             _viewModel = (ConnectToNetworkShareViewModel)DataContext;
             PasswordBox.PasswordChanged += PasswordBoxPasswordChanged;
             okButton.Click += (sender, args) => OKButtonOnClick();
+            cancelButton.Click += (sender, args) => CloseWindow();
             // Closing by any route marks the window closed, so CloseWindow will not try to close
             // it a second time.
             ViewHelper.GetWindow(this).Closed += (sender, args) => _isClosed = true; 
