@@ -38,8 +38,10 @@ namespace Priritix.Undelete.UI.Views
 			RestoreButtonsPanel.RestoreToOriginalLocation.Click += (s, args) => _viewModel.RestoreToOriginalLocation();
 			RestoreButtonsPanel.RestoreSomewhereElse.Click += (s, args) => _viewModel.RestoreSomewhereElse();
 
-			directorySelection.RestoreFolder += _viewModel.RestoreFolder;
-			directorySelection.RestoreFolderSomewhereElse += _viewModel.RestoreFolderSomewhereElse;
+			// Restoring a folder is a restore too: like the restore buttons, it is refused unless
+			// CanRestore, which includes the licence check, allows it.
+			directorySelection.RestoreFolder += folder => { if (_viewModel.CanRestore) _viewModel.RestoreFolder(folder); };
+			directorySelection.RestoreFolderSomewhereElse += folder => { if (_viewModel.CanRestore) _viewModel.RestoreFolderSomewhereElse(folder); };
 			directorySelection.DeleteFolder += _viewModel.DeleteFolder;
 			directorySelection.ExcludeFolder += _viewModel.ExcludeFolder;
 			directorySelection.DisconnectShare += _viewModel.DisconnectShare;
