@@ -359,7 +359,7 @@ namespace Priritix.Undelete.UI.ViewModels
             // The names differ between the two sides; this mapping mirrors the DriveViewModel
             // constructor call made on load.
             settings.FixedSizeCommonBinVolumeSize = commonBin.VolumeTotalSize;
-            settings.FixedSizeCommonBinRatio = commonBin.PercentDiskSpaceUsed;
+            settings.FixedSizeCommonBinRatio = commonBin.MaximumPercentOfTotalSpace;
             settings.AutoCommonBinVolumeSize = commonBin.FreeSpace;
             settings.AutoCommonBinRatio = commonBin.MaximumPercentOfFreeSpace;
             settings.CommonBinTimedPurge = commonBin.AutoPurgeOldFiles;
