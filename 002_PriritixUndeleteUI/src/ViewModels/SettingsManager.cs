@@ -452,7 +452,7 @@ namespace Priritix.Undelete.UI.ViewModels
             // passed as a new List instance.
             _saveExclusionListManager.PerformRequest(new List<string>(_globalSettings.FileExclusions.FileExclusionList), ComputerName);
             _saveFileExtensionsManager.PerformRequest(_globalSettings.FileExclusions.SaveExtensionsList, ComputerName);
-            _globalSettings.SetLastSaved();
+            _globalSettings.FileExclusions.SetLastSaved();
         }
 
         public string ComputerDisplayName
@@ -489,9 +489,10 @@ namespace Priritix.Undelete.UI.ViewModels
                 return;
             }
 
-            // Each call re-checks access and sends only its own changed part.
-            SaveSettings();
+            // Each call re-checks access and sends only its own changed part. Exclusions go first:
+            // SaveSettings marks the exclusion list saved too.
             SaveExclusions();
+            SaveSettings();
             SaveAppFilter();
         }
     }
