@@ -359,7 +359,7 @@ namespace Priritix.Undelete.UI.ViewModels
             // The names differ between the two sides; this mapping mirrors the DriveViewModel
             // constructor call made on load.
             settings.FixedSizeCommonBinVolumeSize = commonBin.VolumeTotalSize;
-            settings.FixedSizeCommonBinRatio = commonBin.PercentDiskSpaceUsed;
+            settings.FixedSizeCommonBinRatio = commonBin.MaximumPercentOfTotalSpace;
             settings.AutoCommonBinVolumeSize = commonBin.FreeSpace;
             settings.AutoCommonBinRatio = commonBin.MaximumPercentOfFreeSpace;
             settings.CommonBinTimedPurge = commonBin.AutoPurgeOldFiles;
@@ -452,7 +452,7 @@ namespace Priritix.Undelete.UI.ViewModels
             // passed as a new List instance.
             _saveExclusionListManager.PerformRequest(new List<string>(_globalSettings.FileExclusions.FileExclusionList), ComputerName);
             _saveFileExtensionsManager.PerformRequest(_globalSettings.FileExclusions.SaveExtensionsList, ComputerName);
-            _globalSettings.SetLastSaved();
+            _globalSettings.FileExclusions.SetLastSaved();
         }
 
         public string ComputerDisplayName
@@ -489,9 +489,10 @@ namespace Priritix.Undelete.UI.ViewModels
                 return;
             }
 
-            // Each call re-checks access and sends only its own changed part.
-            SaveSettings();
+            // Each call re-checks access and sends only its own changed part. Exclusions go first:
+            // SaveSettings marks the exclusion list saved too.
             SaveExclusions();
+            SaveSettings();
             SaveAppFilter();
         }
     }
