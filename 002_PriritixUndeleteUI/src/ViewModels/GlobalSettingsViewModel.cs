@@ -420,9 +420,9 @@ namespace Priritix.Undelete.UI.ViewModels
         //copy observable collection from ui => list to save
         private void CopyFromCurrentAppFilters()
         {
-            // A null list (filters not loaded yet) is never refilled from the checkboxes; an empty
-            // loaded list is, so the first filters chosen can be saved.
-            if (AppFilterItems == null) return;
+            // A null or empty list is never refilled from the checkboxes, so filters only rebuild
+            // when some were loaded before.
+            if (AppFilterItems == null || AppFilterItems.Count == 0) return;
             AppFilterItems.Clear();
             foreach (var appExtensions in AvailableAppFilter)
             {

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using Priritix.Undelete.UI.Contracts;
+using Priritix.Undelete.UI.Framework;
 using Priritix.Undelete.UI.ViewModels;
 
 namespace Priritix.Undelete.UI.Views
@@ -38,10 +40,11 @@ namespace Priritix.Undelete.UI.Views
 			RestoreButtonsPanel.RestoreToOriginalLocation.Click += (s, args) => _viewModel.RestoreToOriginalLocation();
 			RestoreButtonsPanel.RestoreSomewhereElse.Click += (s, args) => _viewModel.RestoreSomewhereElse();
 
-			// Restoring a folder is a restore too: like the restore buttons, it is refused unless
-			// CanRestore, which includes the licence check, allows it.
-			directorySelection.RestoreFolder += folder => { if (_viewModel.CanRestore) _viewModel.RestoreFolder(folder); };
-			directorySelection.RestoreFolderSomewhereElse += folder => { if (_viewModel.CanRestore) _viewModel.RestoreFolderSomewhereElse(folder); };
+			// Restoring a folder is a restore too: like the restore buttons, it is refused once the
+			// licence has expired.
+			var productData = (ProductData)Container.Get<IProductData>();
+			directorySelection.RestoreFolder += folder => { if (!productData.HasExpired) _viewModel.RestoreFolder(folder); };
+			directorySelection.RestoreFolderSomewhereElse += folder => { if (!productData.HasExpired) _viewModel.RestoreFolderSomewhereElse(folder); };
 			directorySelection.DeleteFolder += _viewModel.DeleteFolder;
 			directorySelection.ExcludeFolder += _viewModel.ExcludeFolder;
 			directorySelection.DisconnectShare += _viewModel.DisconnectShare;
