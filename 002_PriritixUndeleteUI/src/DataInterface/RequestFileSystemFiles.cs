@@ -30,7 +30,7 @@ namespace Priritix.Undelete.UI.DataInterface
             // Output is rebuilt only when results come back without an error; otherwise the
             // earlier list stays as it was.
             var cnt = data.uiCntStruct;
-            if (cnt > 0 && data.errorCode == 0)
+            if (data.errorCode == 0)
             {
                 var results = new IntPtr[cnt];
                 // The output is an array of string pointers, cnt long.

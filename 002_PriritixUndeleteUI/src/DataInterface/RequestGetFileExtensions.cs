@@ -31,8 +31,8 @@ namespace Priritix.Undelete.UI.DataInterface
         {
             var ptr = data.output;
             var cnt = data.uiCntStruct;
-            // Results are added on top of what is already in output, with no clear first, so a
-            // repeated request adds the same entries again.
+            // Each response replaces the earlier output.
+            _output.Clear();
             for (int i = 0; i < cnt; i++)
             {
                 var item = (SetFileExtensionOutputData)Marshal.PtrToStructure(ptr, typeof(SetFileExtensionOutputData));

@@ -30,7 +30,7 @@ namespace Priritix.Undelete.UI.DataInterface
             var cnt = data.uiCntStruct;
             // Output is rebuilt only when results come back without an error; otherwise the
             // earlier list stays as it was.
-            if (cnt > 0 && data.errorCode == 0)
+            if (data.errorCode == 0)
             {
                 var results = new IntPtr[cnt];
                 Marshal.Copy(data.output, results, 0, (Int32)cnt);
