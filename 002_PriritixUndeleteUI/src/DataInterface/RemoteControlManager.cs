@@ -131,6 +131,7 @@ namespace Priritix.Undelete.UI.DataInterface
     {
       IWindowManager windowManager = Container.Get<IWindowManager>();
       ConnectAsViewModel connectAsModel = (ConnectAsViewModel)Container.Get<IConnectAs>();      
+      connectAsModel.PrepareToBeShown();
       windowManager.ShowDialog(connectAsModel);
       
       if (connectAsModel.HasCredentials && connectAsModel.DoConnect)
