@@ -159,7 +159,7 @@ namespace Priritix.Undelete.UI.DataInterface
             {
               // The entries sit back to back in the buffer, so entry i starts i * NetResourceSize
               // bytes after the start.
-              IntPtr pOffset = new IntPtr(bufferHandle.ToInt32() + (NetHoodNativeMethods.NetResourceSize * i));
+              IntPtr pOffset = new IntPtr(bufferHandle.ToInt64() + (NetHoodNativeMethods.NetResourceSize * i));
               netResource = (NetHoodNativeMethods.NETRESOURCE)Marshal.PtrToStructure(pOffset, NetHoodNativeMethods.NetResourceType);
               resourceType = (NetHoodNativeMethods.ResourceDisplayType)netResource.dwDisplayType;
 

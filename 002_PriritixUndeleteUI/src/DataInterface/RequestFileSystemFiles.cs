@@ -34,7 +34,7 @@ namespace Priritix.Undelete.UI.DataInterface
             {
                 var results = new IntPtr[cnt];
                 // The output is an array of string pointers, cnt long.
-                Marshal.Copy(data.output, results, 0, (Int32)cnt);
+                if (cnt > 0) Marshal.Copy(data.output, results, 0, (Int32)cnt);
                 _output.Clear();
                 for (int i = 0; i < cnt; i++)
                 {

@@ -33,7 +33,7 @@ namespace Priritix.Undelete.UI.DataInterface
             if (data.errorCode == 0)
             {
                 var results = new IntPtr[cnt];
-                Marshal.Copy(data.output, results, 0, (Int32)cnt);
+                if (cnt > 0) Marshal.Copy(data.output, results, 0, (Int32)cnt);
                 _output.Clear();
                 for (int i = 0; i < cnt; i++)
                 {

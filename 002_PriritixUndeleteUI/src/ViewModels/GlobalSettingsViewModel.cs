@@ -420,9 +420,8 @@ namespace Priritix.Undelete.UI.ViewModels
         //copy observable collection from ui => list to save
         private void CopyFromCurrentAppFilters()
         {
-            // A null or empty list is never refilled from the checkboxes, so filters only rebuild
-            // when some were loaded before.
-            if (AppFilterItems == null || AppFilterItems.Count == 0) return;
+            // A null list, before the filters have loaded, is never refilled from the checkboxes.
+            if (AppFilterItems == null) return;
             AppFilterItems.Clear();
             foreach (var appExtensions in AvailableAppFilter)
             {

@@ -177,7 +177,7 @@ namespace Priritix.Undelete.UI.ViewModels
                 try
                 {
                     if (!File.Exists(fileName)) throw new Exception();
-                    Process.Start(fileName);
+                    Process.Start(new ProcessStartInfo(fileName) { UseShellExecute = true });
                 }
                 catch (Exception)
                 {
