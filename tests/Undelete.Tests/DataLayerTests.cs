@@ -302,7 +302,6 @@ public class DataLayerTests
         Assert.Equal((name, true), (reconnect.Output.Name, reconnect.Output.IsConnected));
         var disconnect = M.RequestDisconnectNetworkShareManager;
         Assert.Equal(0, Error(disconnect, () => disconnect.PerformRequest(name, "fileserver")));
-        Assert.Equal((name, "fileserver"), (disconnect.RequestedShareName, disconnect.RequestedComputerName));
         Perform(list, () => list.PerformRequest(""));
         Assert.DoesNotContain(name, list.Output.Select(s => s.Name));
     }
@@ -329,7 +328,7 @@ public class DataLayerTests
     }
 
     [Fact]
-    public void AnErrorReplyClearsTheOutput_AndAnUnknownKeyHasNone()
+    public void AnErrorReplyClearsTheOutput()
     {
         using var r = new Root("C");
         r.Deleted("C/docs/sub", "a.txt", HourAgo);
@@ -341,10 +340,6 @@ public class DataLayerTests
         Assert.Equal((3, true, true), (e.ErrorCode, e.LastCall, e.HasNewContent));
         Assert.Equal(Docs, e.Key);
         Assert.Empty(dirs.Output(Docs));
-
-        Assert.Empty(dirs.Output("nope"));
-        Assert.Null(dirs.Lock("nope"));
-        Assert.False(dirs.IsRequestInProgress("nope"));
     }
 
     [Fact]

@@ -17,8 +17,7 @@ public class LoggingTests
             LogHelper.Log("info line");
             LogHelper.Log(LogLevel.WARN, "warning line");
             LogHelper.Log(new InvalidOperationException("inner cause"), "failed");
-            Enum.TryParse("trace", true, out LogLevel level);
-            LogHelper.LogLevel = level;
+            LogHelper.LogLevel = LogLevel.Trace;
             LogHelper.Log(LogLevel.TRACE, "trace line");
         }
         finally

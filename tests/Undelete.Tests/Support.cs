@@ -9,7 +9,7 @@ using Xunit;
 namespace Undelete.Tests;
 
 /// <summary>One reply piece, copied inside the callback.</summary>
-public sealed record Piece(uint Call, uint Count, uint Complete, int Error, string Message, object Data);
+public sealed record Piece(int Error, object Data);
 
 public static class Engine
 {
@@ -32,22 +32,21 @@ public static class Engine
     }
 
     /// <summary>Starts a request the way the program does and waits for its bComplete==1 piece.</summary>
-    public static List<Piece> Run(Func<HandleCallBackData, uint> start, Func<OutDataStruct, object> read = null, Action<uint> afterStart = null)
+    public static List<Piece> Run(Func<HandleCallBackData, uint> start, Func<OutDataStruct, object> read = null)
     {
         var pieces = new List<Piece>();
         var done = new ManualResetEventSlim();
         Exception error = null;
-        uint handle = start(d =>
+        start(d =>
         {
             try
             {
                 var data = read != null && d.output != IntPtr.Zero ? read(d) : null;
-                lock (pieces) pieces.Add(new Piece(d.uiCallNumber, d.uiCntStruct, d.bComplete, d.errorCode, d.ErrorMessage, data));
+                lock (pieces) pieces.Add(new Piece(d.errorCode, data));
             }
             catch (Exception e) { error = e; }
             if (d.bComplete == 1) done.Set();
         });
-        afterStart?.Invoke(handle);
         Assert.True(done.Wait(10000), "no final piece");
         Assert.Null(error);
         return pieces;
@@ -57,9 +56,6 @@ public static class Engine
 
     public static Func<OutDataStruct, object> Recs<T>() => d =>
         Enumerable.Range(0, (int)d.uiCntStruct).Select(i => Marshal.PtrToStructure<T>(d.output + i * Marshal.SizeOf<T>())).ToList();
-
-    public static object Strings(OutDataStruct d) =>
-        Enumerable.Range(0, (int)d.uiCntStruct).Select(i => Marshal.PtrToStringBSTR(Marshal.ReadIntPtr(d.output, i * IntPtr.Size))).ToList();
 
     /// <summary>The records of every piece of a reply.</summary>
     public static List<T> All<T>(this List<Piece> pieces) => pieces.SelectMany(p => (List<T>)p.Data ?? new List<T>()).ToList();
