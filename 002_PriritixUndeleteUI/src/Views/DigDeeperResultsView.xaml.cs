@@ -1,6 +1,4 @@
-using System.Collections.Generic;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
 using Priritix.Undelete.UI.ViewModels;
 
@@ -30,8 +28,7 @@ namespace Priritix.Undelete.UI.Views
 			}
 			_isLoaded = true;
 			_viewModel = (DigDeeperResultsViewModel)DataContext;
-			_viewModel.UpdateDeletedFilesSelection += ViewModelOnUpdateDeletedFilesSelection;
-			deletedFilesListView.SelectionChanged += DeletedFilesListViewOnSelectionChanged;
+			ViewHelper.JoinDeletedFilesSelection(deletedFilesListView, _viewModel);
 
 			RestoreButtonsPanel.RestoreToOriginalLocation.Click += (s, args) =>
 			{
@@ -44,35 +41,6 @@ namespace Priritix.Undelete.UI.Views
 			};
 
 			deletedFilesListView.PreviewKeyDown += HandleListviewPreviewKeyDown;
-		}
-
-		private void DeletedFilesListViewOnSelectionChanged(object sender, SelectionChangedEventArgs selectionChangedEventArgs)
-		{
-			// Hands the view model a new list on every selection change.
-			var viewModels = new List<DeletedFileViewModel>();
-			foreach (var obj in deletedFilesListView.SelectedItems)
-			{
-				viewModels.Add((DeletedFileViewModel) obj);
-			}
-
-			_viewModel.SelectedDeletedFiles = viewModels;
-		}
-
-		private void ViewModelOnUpdateDeletedFilesSelection()
-		{
-			// SelectedItems cannot be edited in Single mode.
-			if (deletedFilesListView.SelectionMode != SelectionMode.Single)
-			{
-				// Without unsubscribing, Clear would raise SelectionChanged and replace
-				// SelectedDeletedFiles with an empty list before the loop copies it.
-				deletedFilesListView.SelectionChanged -= DeletedFilesListViewOnSelectionChanged;
-				deletedFilesListView.SelectedItems.Clear();
-				foreach (var viewModel in _viewModel.SelectedDeletedFiles)
-				{
-					deletedFilesListView.SelectedItems.Add(viewModel);
-				}
-				deletedFilesListView.SelectionChanged += DeletedFilesListViewOnSelectionChanged;
-			}
 		}
 
 		private void HandleListviewPreviewKeyDown(object sender, KeyEventArgs e)

@@ -1,6 +1,4 @@
-using System.Collections.Generic;
 using System.Windows;
-using System.Windows.Controls;
 using Priritix.Undelete.UI.Contracts;
 using Priritix.Undelete.UI.Framework;
 using Priritix.Undelete.UI.ViewModels;
@@ -32,8 +30,7 @@ namespace Priritix.Undelete.UI.Views
 			}
 			_isLoaded = true;
 			_viewModel = (RecoverFilesViewModel)DataContext;
-			_viewModel.UpdateDeletedFilesSelection += ViewModelOnUpdateDeletedFilesSelection;
-			deletedFilesListView.SelectionChanged += DeletedFilesListViewOnSelectionChanged;
+			ViewHelper.JoinDeletedFilesSelection(deletedFilesListView, _viewModel);
 
 			// The panel's IsEnabled is bound to CanRestore, so these clicks cannot happen while the
 			// licence has expired.
@@ -49,32 +46,6 @@ namespace Priritix.Undelete.UI.Views
 			directorySelection.ExcludeFolder += _viewModel.ExcludeFolder;
 			directorySelection.DisconnectShare += _viewModel.DisconnectShare;
 			directorySelection.ReconnectShare += _viewModel.ReconnectToNetworkShare;
-		}
-
-		private void DeletedFilesListViewOnSelectionChanged(object sender, SelectionChangedEventArgs selectionChangedEventArgs)
-		{
-			var viewModels = new List<DeletedFileViewModel>();
-			foreach (var obj in deletedFilesListView.SelectedItems)
-			{
-				viewModels.Add((DeletedFileViewModel) obj);
-			}
-
-			_viewModel.SelectedDeletedFiles = viewModels;
-		}
-
-		private void ViewModelOnUpdateDeletedFilesSelection()
-		{
-			// SelectedItems cannot be edited in Single mode.
-			if (deletedFilesListView.SelectionMode != SelectionMode.Single)
-			{
-				deletedFilesListView.SelectionChanged -= DeletedFilesListViewOnSelectionChanged;
-				deletedFilesListView.SelectedItems.Clear();
-				foreach (var viewModel in _viewModel.SelectedDeletedFiles)
-				{
-					deletedFilesListView.SelectedItems.Add(viewModel);
-				}
-				deletedFilesListView.SelectionChanged += DeletedFilesListViewOnSelectionChanged;
-			}
 		}
 	}
 }
