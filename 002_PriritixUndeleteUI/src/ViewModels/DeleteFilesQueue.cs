@@ -65,8 +65,8 @@ namespace Priritix.Undelete.UI.ViewModels
             {
                 _queue.Clear();
             }
-            // Nulling the list makes late responses from the cancelled request skip file matching
-            // in the update handler.
+            // Nulling the list makes the update handler ignore late responses from the cancelled
+            // request.
             _filesInProgress = null;
             if (_requestDeleteManager.IsRequestInProgress)
             {
@@ -108,7 +108,8 @@ namespace Priritix.Undelete.UI.ViewModels
                     // A response that matches no file in the batch is ignored and does not move
                     // the queue on.
                     if (fileWasDeleted == null) { return; }
-                    if (FileDeleted != null)
+                    // A file whose delete failed is still in the bin, so it stays in the list.
+                    if (FileDeleted != null && args.ErrorCode == 0)
                     {
                         FileDeleted(fileWasDeleted);
                     }
@@ -117,9 +118,10 @@ namespace Priritix.Undelete.UI.ViewModels
                     // The batch still has files, so wait for more responses.
                     if (_filesInProgress.Count > 0) { return; }
                 }
+                // No batch of this queue is out (it was cancelled or has completed), so a late
+                // response, or one to another queue's request, is ignored.
+                else { return; }
 
-                // Also reached after Cancel, when the list is null; the cleared queue then falls
-                // through to completion.
                 if ((_queue != null) && _queue.Count > 0)
                 {
                     DeleteNextBatch();

@@ -503,10 +503,10 @@ namespace Priritix.Undelete.UI.ViewModels
             }
 
             LogHelper.Log(LogLevel.Trace, String.Format(">> OnUpdatedDeletedFiles - Op ID: {0}  New Count: {1}  Last Call: {2}", e.OpId, deletedFilesQueueItem.DeletedFiles.Count, e.LastCall));
-            // An empty batch ends the search at once, even without LastCall.
-            if (deletedFilesQueueItem.DeletedFiles.Count == 0)
+            // An empty batch adds nothing and is dropped, unless it is the last one: that one is
+            // queued behind the earlier batches, so the tick shows them and then ends the search.
+            if (deletedFilesQueueItem.DeletedFiles.Count == 0 && !e.LastCall)
             {
-               CancelSearchOperation();
                return;
             }
 

@@ -314,9 +314,9 @@ namespace Priritix.Undelete.UI.ViewModels
         {
             get
             {
-                // Always based on free space, even in fixed-size mode: 200 GB free at 15% gives 30
-                // GB.
-                return Convert.ToUInt64(FreeSpace * MaximumPercentOfFreeSpace / 100.0);
+                // Fixed-size bins take their percent of the total size, others of the free space:
+                // 200 GB free at 15% gives 30 GB.
+                return UseFixedSizeRecoveryBins ? Convert.ToUInt64(VolumeTotalSize * MaximumPercentOfTotalSpace / 100.0) : Convert.ToUInt64(FreeSpace * MaximumPercentOfFreeSpace / 100.0);
             }
         }
 
@@ -332,7 +332,7 @@ namespace Priritix.Undelete.UI.ViewModels
 
         public string MaxiumumPercentOfFreeSpaceText
         {
-            get { return MaximumPercentOfFreeSpace.ToString(CultureInfo.InvariantCulture) + "%"; }
+            get { return ActiveRecoveryBinMaximumPercent.ToString(CultureInfo.InvariantCulture) + "%"; }
         }
 
         public double RecoveryBinDoublePercentOfTotalVolumeSize

@@ -399,7 +399,7 @@ namespace Priritix.Undelete.UI.ViewModels
 
                 return new FilterInfo(typeAsString, patternedFileNameToSearch, 
                     locationString, modifiedInThePastXSeconds, 
-                    false, locationComputerName, true);
+                    searchLoc == Strings.FilterView_All_local_drives, locationComputerName, true);
             }
         }
     }

@@ -13,7 +13,8 @@ namespace Priritix.Undelete.UI.ViewModels
     /// <summary>
     /// Restores deleted files in batches of _numFilesInBatch. Each batch waits for its responses
     /// before the next one is sent. _filesProcessed gathers every dequeued item across all batches
-    /// for the final report and is cleared once the run completes.
+    /// for the final report and is cleared once the run completes or, in RestoreFilesQueue, is
+    /// cancelled.
     /// </summary>
     public class RestoreFilesQueueBase<T, O> where T : class
     {
@@ -43,7 +44,7 @@ namespace Priritix.Undelete.UI.ViewModels
         protected readonly DataInterface.UndeleteRequestBase<DataInterface.RestoreFileParameters, O> _requestRestoreMgr;
 
         protected Queue<RestoreFileQueueItem> _queue;
-        private readonly List<RestoreFileQueueItem> _filesProcessed;
+        protected readonly List<RestoreFileQueueItem> _filesProcessed;
         protected List<RestoreFileQueueItem> _filesInProgress;
         private bool _openAfterRestore;
         private int _numFilesInBatch;
@@ -257,6 +258,9 @@ namespace Priritix.Undelete.UI.ViewModels
         public override void CancelAux()
         {
             _filesInProgress = null;
+            // The cancelled run never completes, so its items are dropped here rather than counted
+            // as failures by the next run's report.
+            _filesProcessed.Clear();
             if (_requestRestoreMgr.IsRequestInProgress) _requestRestoreMgr.CancelRequest();
             _parent.NotifyAllPropertiesChange();
         }
@@ -289,10 +293,14 @@ namespace Priritix.Undelete.UI.ViewModels
 
                 file.ErrorCode = updateArgs.ErrorCode;
                 file.ErrorMessage = updateArgs.ErrorMessage;
-                // Runs for every response, failed ones included, and opens the batch's first file,
-                // not necessarily the file that just returned.
-                DoOpenAfterRestore();
-                _parent.RemoveItemFromDeletedFiles(file.DeletedFile);
+                // Only a restored file is opened and removed from the list; a failed one stays so
+                // that it can be restored again. Open after restore needs a single selected file,
+                // so the batch's first file is the one that just returned.
+                if (updateArgs.ErrorCode == 0)
+                {
+                    DoOpenAfterRestore();
+                    _parent.RemoveItemFromDeletedFiles(file.DeletedFile);
+                }
                 _filesInProgress.Remove(file);
                 _parent.RefreshRestoreControls();
                 // The next batch starts only after every file in the current batch has answered.

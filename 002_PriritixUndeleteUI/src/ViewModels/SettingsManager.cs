@@ -97,6 +97,8 @@ namespace Priritix.Undelete.UI.ViewModels
         {
             Execute.OnUIThread(() =>
             {
+                HandleError(undeleteRequestResponseArgs);
+
                 // Output is read under the request's own lock.
                 lock (_getFileExtensionsManager.Lock)
                 {
@@ -414,6 +416,7 @@ namespace Priritix.Undelete.UI.ViewModels
             }
 
             _globalSettings.SetLastSaved();
+            _commonBinSettings.SetLastSaved();
             foreach (var drive in Drives)
             {
                 drive.SetLastSaved();

@@ -154,6 +154,9 @@ namespace Priritix.Undelete.UI.ViewModels
             // view model.
             Execute.OnUIThread(() =>
                 {
+                    // A reply that arrives after the drive was deregistered has no drive to update.
+                    if (_currentDrive == null) { return; }
+
                     _starting = false;
 
                     WipeProgressInfo progressInfo = null;
@@ -208,15 +211,17 @@ namespace Priritix.Undelete.UI.ViewModels
                         { _progressTimer.Start(); }
                     }
 
-                    // Shutdown the timer which causes the progress to go away...
-                    if (oldWipeStatus == WipeStatus.InProgress && _currentWipeStatus == WipeStatus.NotWiping)
+                    // This drive's wipe has ended. Shutdown the timer, which causes the progress to
+                    // go away, unless another drive is still being wiped...
+                    if (oldWipeStatus == WipeStatus.InProgress && _currentWipeStatus != WipeStatus.InProgress)
                     {
-                        if (_progressTimer.IsEnabled)
+                        if (_progressTimer.IsEnabled && _currentWipeStatus == WipeStatus.NotWiping)
                         { _progressTimer.Stop(); }
 
                         _currentDrive.OnWipeComplete(_canceled);
 
                         _JobId = 0;
+                        _canceled = false;
                     }
                 });
         }
