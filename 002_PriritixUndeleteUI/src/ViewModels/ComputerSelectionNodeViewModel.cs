@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
+using Priritix.Logging;
 using Priritix.Undelete.UI.DataInterface;
 using Priritix.Undelete.UI.Framework;
 using Priritix.Undelete.UI.Properties;
@@ -124,12 +125,19 @@ namespace Priritix.Undelete.UI.ViewModels
             if (FileSystemObject.NodeType == FileSystemObjectType.Domain)
             {
                 // A new thread per expansion keeps the network lookup off the UI thread; a lookup
-                // that throws here brings no result, so the placeholder stays.
+                // that throws here is logged and brings no result, so the placeholder stays.
                 Thread _thread = new Thread(() =>
                 {
-                    List<FileSystemItem> items = ComputerSelection.NetHood.GetComputers(DisplayName);
-                    // Raised on the worker thread, so handlers must not touch UI objects directly.
-                    _periodicRestoreScanFinishedHandler(this, new NetworkResourceLoadedEventArg(items, FileSystemObjectType.Computer));
+                    try
+                    {
+                        List<FileSystemItem> items = ComputerSelection.NetHood.GetComputers(DisplayName);
+                        // Raised on the worker thread, so handlers must not touch UI objects directly.
+                        _periodicRestoreScanFinishedHandler(this, new NetworkResourceLoadedEventArg(items, FileSystemObjectType.Computer));
+                    }
+                    catch (Exception ex)
+                    {
+                        LogHelper.Log(ex, "Failed to list the computers of domain: " + DisplayName);
+                    }
                 });
                 _thread.Start();
             }
@@ -137,8 +145,15 @@ namespace Priritix.Undelete.UI.ViewModels
             {
                 Thread _thread = new Thread(() =>
                 {
-                    List<FileSystemItem> shares = ComputerSelection.NetHood.GetShares(DisplayName);
-                    _periodicRestoreScanFinishedHandler(this, new NetworkResourceLoadedEventArg(shares, FileSystemObjectType.NetworkShare));
+                    try
+                    {
+                        List<FileSystemItem> shares = ComputerSelection.NetHood.GetShares(DisplayName);
+                        _periodicRestoreScanFinishedHandler(this, new NetworkResourceLoadedEventArg(shares, FileSystemObjectType.NetworkShare));
+                    }
+                    catch (Exception ex)
+                    {
+                        LogHelper.Log(ex, "Failed to list the shares of computer: " + DisplayName);
+                    }
                 });
                 _thread.Start();
             }

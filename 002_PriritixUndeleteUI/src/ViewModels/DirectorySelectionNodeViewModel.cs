@@ -164,9 +164,9 @@ namespace Priritix.Undelete.UI.ViewModels
 
       public override int CompareTo(object obj)
       {
-         // Expects a ComputerSelectionNodeViewModel; any other argument leaves viewModel null and
+         // Expects a DirectorySelectionNodeViewModel; any other argument leaves viewModel null and
          // throws NullReferenceException.
-         var viewModel = obj as ComputerSelectionNodeViewModel;
+         var viewModel = obj as DirectorySelectionNodeViewModel;
 
          return string.CompareOrdinal(Path, viewModel.Path);
       }

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 using System.Xml.Linq;
 
 namespace Priritix.Undelete.UI.ViewModels
@@ -174,11 +175,13 @@ namespace Priritix.Undelete.UI.ViewModels
                                    // fill.
                                    if (_currentNode == null) return;
 
-                                   // Children are replaced only when the response carries new
-                                   // content. Otherwise the folders are appended to the existing
-                                   // children.
+                                   // The folders (and the placeholder) are replaced only when the
+                                   // response carries new content, otherwise the folders are
+                                   // appended. Files are left to the file handler, whose response
+                                   // may have arrived first.
                                    if (e.HasNewContent) 
-                                      _currentNode.Children.Clear();
+                                      foreach (var child in _currentNode.Children.Where(c => c == null || !((DirectorySelectionNodeViewModel)c).IsFile).ToList())
+                                         _currentNode.Children.Remove(child);
 
                                    lock (_directoryManager.Lock)
                                    {
@@ -201,9 +204,14 @@ namespace Priritix.Undelete.UI.ViewModels
         {
             Execute.OnUIThread(() =>
                                {
-                                   // This handler only appends files. Clearing the children is
-                                   // left to the directory handler.
+                                   // Files are replaced only when the response carries new
+                                   // content, otherwise they are appended. Folders are left to the
+                                   // directory handler.
                                    if (_currentNode == null) return;
+
+                                   if (e.HasNewContent)
+                                      foreach (var child in _currentNode.Children.Where(c => c != null && ((DirectorySelectionNodeViewModel)c).IsFile).ToList())
+                                         _currentNode.Children.Remove(child);
 
                                    lock (_fileManager.Lock)
                                    {

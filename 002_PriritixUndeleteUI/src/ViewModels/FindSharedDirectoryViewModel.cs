@@ -52,6 +52,7 @@ namespace Priritix.Undelete.UI.ViewModels
             // Selecting anything other than a share clears the selection, so HasSelection is true
             // only for shares.
             _currentSelection = node.FileSystemObject.NodeType == FileSystemObjectType.NetworkShare ? node.Path : string.Empty;
+            NotifyOfPropertyChange(() => SelectedPath);
             NotifyOfPropertyChange(() => HasSelection);
         }
 

@@ -75,13 +75,13 @@ namespace Priritix.Undelete.UI.ViewModels
        
 
         /// <summary>
-        /// Removes entries of the given type whose display name no longer appears in the new list.
-        /// Entries of other types are left alone, so the drive and share refreshes cannot remove
-        /// each other's nodes. Returns true if anything was removed.
+        /// Removes entries of the given type whose display name and computer no longer appear in
+        /// the new list. Entries of other types are left alone, so the drive and share refreshes
+        /// cannot remove each other's nodes. Returns true if anything was removed.
         /// </summary>
         private bool DeleteDeadVolumes(IEnumerable<FileSystemItem> newDrives, FileSystemObjectType type)
         {
-            var deadDrives = _drives.Where(drive => drive.FileSystemObject.NodeType == type && newDrives.All(newDrive => newDrive.Name != drive.DisplayName)).ToList();
+            var deadDrives = _drives.Where(drive => drive.FileSystemObject.NodeType == type && newDrives.All(newDrive => newDrive.Name != drive.DisplayName || newDrive.ComputerName != drive.ComputerName)).ToList();
 
             for (int i = 0; i < deadDrives.Count; ++i)
                 _drives.Remove(deadDrives[i]);
@@ -117,7 +117,8 @@ namespace Priritix.Undelete.UI.ViewModels
 
         /// <summary>
         /// Returns whether the tree changed. HaveNetworkSharesBeenLoaded is set even when the list
-        /// is empty.
+        /// is empty. Shares are matched on both name and computer, since the same share name can
+        /// exist on several computers.
         /// </summary>
         public bool UpdateNetworkShares(List<FileSystemItem> items)
         {
@@ -127,7 +128,7 @@ namespace Priritix.Undelete.UI.ViewModels
             {
                 var item = items[i];
 
-                if (!_drives.Any(drive=> drive.DisplayName == item.Name))
+                if (!_drives.Any(drive=> drive.DisplayName == item.Name && drive.ComputerName == item.ComputerName))
                 {
                     var svc = new FileSystemItemViewModel(FileSystemObjectType.NetworkShare, item.Name, item.IsConnected, item.ComputerName);
                     var viewItem = new DirectorySelectionNodeViewModel(this, svc, null);
