@@ -24,7 +24,7 @@ namespace Priritix.Undelete.UI.ViewModels
         public AvailableExtensions()
         {
             var thisAssembly = Assembly.GetExecutingAssembly();
-            var stream = thisAssembly.GetManifestResourceStream("Priritix.Undelete.UI.Properties.AppFilter.xml");
+            using var stream = thisAssembly.GetManifestResourceStream("Priritix.Undelete.UI.Properties.AppFilter.xml");
             // Loading sits outside the try, so a missing resource or malformed XML throws from the
             // constructor rather than being logged.
             var doc = XDocument.Load(stream);

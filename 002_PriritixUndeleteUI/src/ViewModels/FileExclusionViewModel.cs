@@ -491,9 +491,10 @@ namespace Priritix.Undelete.UI.ViewModels
 			string fileName = SelectedFullFolderPath;
 			if (node.IsFile)
 			{
-				// A file is added by its exact path with no validation, then the code below still
-				// runs and may add a second, altered form of the same path.
+				// A file is added by its exact path with no validation; the volume and subfolder
+				// options below apply to folders only.
 				AddFileExclusion(fileName, false);
+				return;
 			}
 			else
 			{
