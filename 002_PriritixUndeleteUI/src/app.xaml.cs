@@ -392,6 +392,7 @@ namespace Priritix.Undelete.UI
 			// still treated as a failure.
 			if ((DateTime.Now - _startTime) > TimeSpan.FromSeconds(WAIT_FOR_PRODUCT_DATA_IN_SECONDS))
 			{
+				_requiredDataTimer.Stop();
 				ShowErrorWithShutdown(ExitCode.CheckForRequiredData, string.Format(Strings.Error_FailedToConnectToService, GetComputerName()));
 				return;
 			}
@@ -608,9 +609,10 @@ namespace Priritix.Undelete.UI
 		protected void OnDispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
 		{
 			// During shutdown, exceptions are neither shown nor logged, but they are still marked
-			// handled below.
+			// handled.
 			if (_isShuttingDown)
 			{
+				e.Handled = true;
 				return;
 			}
 
@@ -693,7 +695,7 @@ namespace Priritix.Undelete.UI
 
 			try
 			{
-				var serviceController = new ServiceController();
+				using var serviceController = new ServiceController();
 				serviceController.MachineName = "localhost";
 				serviceController.ServiceName = SERVICE_NAME;
 

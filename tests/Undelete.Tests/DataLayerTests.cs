@@ -85,6 +85,7 @@ public class DataLayerTests
         Assert.Equal(("report.doc", "DOC", 5ul, 2, @"C:\docs\sub", @"Local Disk (C:)\docs\sub", newest, Local),
             (f.Name, f.FileType, f.FileSize, f.NumVersions, f.OriginalLocation, f.RecoveryBinDirectory, f.uDeleteDate, f.ComputerName));
         Assert.Equal(HourAgo.ToString("yyyy-MM-dd HH:mm:ss"), f.DateDeleted.ToString("yyyy-MM-dd HH:mm:ss"));
+        Assert.Equal("5 bytes", Priritix.Undelete.UI.Utils.FileSizeExtensions.ToFileSize(f.FileSize)); // the list's Size column
     }
 
     [Fact]

@@ -35,22 +35,25 @@ namespace Priritix.Undelete.UI.Framework
             if (viewType == null)
                 throw new Exception(string.Concat("Framework: Could not find view: ", typeName));
 
-            // Non-dialog views are cached per view type and reused. Dialogs always get a new
-            // instance.
-            if (!isDialog && views.ContainsKey(viewType))
+            // Non-dialog views are cached per view type and reused, unless the cached one is still
+            // the content of a window (open or closed); then a new one replaces it. Dialogs always
+            // get a new instance.
+            if (!isDialog && views.ContainsKey(viewType) && !(LogicalTreeHelper.GetParent(views[viewType]) is Window))
                 return views[viewType];
 
             var view = (UIElement)Activator.CreateInstance(viewType);
 
             // Windows are not cached, because a closed WPF window cannot be shown again.
             if (!isDialog && !(view is Window))
-                views.Add(viewType, view);
+                views[viewType] = view;
 
+            // A cached view is reused for later view models of its type, so the screen flagged is
+            // the one the view shows when it loads (its DataContext, set by ViewModelBinder).
             if (view is Control && viewModel is IScreen)
             {
                 var screen = (IScreen)viewModel;
                 ((Control) view).Loaded += (sender,
-                                            args) => OnLoaded(screen);
+                                            args) => OnLoaded(((Control) sender).DataContext as IScreen ?? screen);
             }
             return view;
         }
@@ -81,6 +84,7 @@ namespace Priritix.Undelete.UI.Framework
             {
                 _timer.Interval = new TimeSpan(0, 0, 0, 0, 100);
                 _timer.IsEnabled = true;
+                _timer.Tick -= TimerOnTick;
                 _timer.Tick += TimerOnTick;
             }
 

@@ -14,8 +14,10 @@ namespace Priritix.Undelete.UI.Framework
     {              
         public void CloseWindow(object viewModel)
         {
-            var window = ViewLocator.Locate(viewModel) as Window;
-            window.Close();
+            // The window that shows the view model has it as its DataContext (ViewModelBinder).
+            var window = Application.Current.Windows.OfType<Window>().FirstOrDefault(w => w.DataContext == viewModel);
+            if (window != null)
+                window.Close();
         }       
         public Window ShowWindow(object rootModel, bool visible = true)
         {

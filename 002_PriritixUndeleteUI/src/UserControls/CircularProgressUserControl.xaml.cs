@@ -81,6 +81,7 @@ namespace Priritix.Undelete.UI.UserControls
         private void StopSpinning()
         {
             _animationTimer.Stop();
+            _animationTimer.Tick -= StartSpinning;
             _animationTimer.Tick -= HandleAnimationTick;
             Opacity = 0;
         }

@@ -22,6 +22,7 @@ namespace Priritix.Undelete.UI.UserControls
         {
             InitializeComponent();
             Loaded += OnLoaded;
+            Unloaded += OnUnloaded;
         }
 
         private void OnLoaded(object sender, RoutedEventArgs routedEventArgs)
@@ -32,14 +33,20 @@ namespace Priritix.Undelete.UI.UserControls
             OnDiskSpaceUpdated();
         }
 
+        private void OnUnloaded(object sender, RoutedEventArgs routedEventArgs)
+        {
+            _viewModel.EmptyRecoveryBinInProgress -= this.OnEmptyRecoveryBinProgress;
+            _viewModel.EmptyRecoveryBinInProgressChange -= this.OnEmptyRecoveryBinProgressChanged;
+        }
+
         private void OnEmptyRecoveryBinProgress()
         {
             this.EmptyRecoveryBinLabel.Content = string.Empty;
         }  
                    
         /// <summary>
-        /// At 100 the label is cleared instead of showing "100 %", and that step does not redraw
-        /// the chart.
+        /// At 100 the label is cleared instead of showing "100 %"; the chart is redrawn at every
+        /// step, the last one included.
         /// </summary>
         private void OnEmptyRecoveryBinProgressChanged(int percent)
         {
@@ -51,6 +58,7 @@ namespace Priritix.Undelete.UI.UserControls
             else // 100%
             {            
                 this.EmptyRecoveryBinLabel.Content = string.Empty;
+                this.OnDiskSpaceUpdated();
             }
         }
 

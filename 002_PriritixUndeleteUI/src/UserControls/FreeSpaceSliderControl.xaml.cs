@@ -24,6 +24,7 @@ namespace Priritix.Undelete.UI.UserControls
         {
             InitializeComponent();
             Loaded += OnLoaded;
+            Unloaded += OnUnloaded;
         }
 
         private void OnLoaded(object sender, RoutedEventArgs routedEventArgs)
@@ -32,6 +33,12 @@ namespace Priritix.Undelete.UI.UserControls
             _viewModel.DiskSpaceUpdated += OnDiskSpaceUpdated;
             _viewModel.ActiveMaxiumumPercentOfFreeSpaceUpdated += OnDiskSpaceUpdated;
             OnDiskSpaceUpdated();
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs routedEventArgs)
+        {
+            _viewModel.DiskSpaceUpdated -= OnDiskSpaceUpdated;
+            _viewModel.ActiveMaxiumumPercentOfFreeSpaceUpdated -= OnDiskSpaceUpdated;
         }
 
         private void OnDiskSpaceUpdated()

@@ -85,7 +85,7 @@ namespace Priritix.Undelete.UI.Utils
             }
             else
             {
-                suffix = string.Empty;
+                suffix = SuffixBytes;
             }
 
             int precision;
@@ -109,8 +109,8 @@ namespace Priritix.Undelete.UI.Utils
                 return formattableArg.ToString(format, formatProvider);
             }
 
-            // A null arg throws here.
-            return arg.ToString();
+            // A null arg gives an empty string, as composite formatting does without a provider.
+            return arg != null ? arg.ToString() : string.Empty;
         }
     }
 }

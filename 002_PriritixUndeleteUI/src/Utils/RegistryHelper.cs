@@ -14,7 +14,7 @@ namespace Priritix.Undelete.UI.Utils
             if (keyTopLevel == null)
                 keyTopLevel = Registry.LocalMachine;
 
-            var regkey = keyTopLevel.OpenSubKey(key);
+            using var regkey = keyTopLevel.OpenSubKey(key);
             if (regkey == null)
                 return string.Empty;
 

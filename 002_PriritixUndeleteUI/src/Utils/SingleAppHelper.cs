@@ -29,11 +29,15 @@ namespace Priritix.Undelete.UI.Utils
                 // same machine, we need a semaphore that doesn't cross session boundaries, but at 
                 // the same time, can be accessed by any user if the app isn't already running.
                 
-                _semaphore = new Semaphore(1, 1, "Global\\Undelete.Semaphore.MultiInstance");
+                bool createdNew;
+                _semaphore = new Semaphore(1, 1, "Global\\Undelete.Semaphore.MultiInstance", out createdNew);
                 // Held by this process until Release; a missing semaphore means this instance
-                // runs.
-                _semaphore.WaitOne();
-                return false;
+                // runs, unless another launch created it in the meantime.
+                if (createdNew)
+                {
+                    _semaphore.WaitOne();
+                    return false;
+                }
             }
             catch (UnauthorizedAccessException)
             {

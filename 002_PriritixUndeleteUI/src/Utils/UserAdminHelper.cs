@@ -89,8 +89,9 @@ namespace Priritix.Undelete.UI.Utils
                 for (int i = 0; i < tokenGroups; i++)
                 {
                     var saa = (_SID_AND_ATTRIBUTES)Marshal.PtrToStructure(ptr, typeof(_SID_AND_ATTRIBUTES));
-                    // 26 is WinBuiltinAdministratorsSid.
-                    if (IsWellKnownSid(saa.Sid, 26))
+                    // 26 is WinBuiltinAdministratorsSid; 4 is SE_GROUP_ENABLED, which a deny-only
+                    // group (a filtered token under UAC) lacks.
+                    if (IsWellKnownSid(saa.Sid, 26) && (saa.Attributes & 4) != 0)
                     {
                         Marshal.FreeHGlobal(tokenInformation);
                         return true;

@@ -16,14 +16,15 @@ namespace Priritix.Undelete.UI.Views
         {
             InitializeComponent();
             Loaded += OnLoaded;
+            // Attached once here, not on every load; it calls the view model of the last load.
+            cancelWipeFreeSpace.Click += (o, args) => _viewModel.CancelWipeFreeSpace();
         }
 
         private void OnLoaded(object sender, RoutedEventArgs routedEventArgs)
         {
             // The view model comes from layoutRoot's DataContext, not the control's, and must be a
-            // DriveViewModel; the cancel handler is attached once the control has loaded.
+            // DriveViewModel.
             _viewModel = (DriveViewModel)layoutRoot.DataContext;
-            cancelWipeFreeSpace.Click += (o, args) => _viewModel.CancelWipeFreeSpace();
         }
     }
 }
