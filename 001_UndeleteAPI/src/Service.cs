@@ -267,11 +267,11 @@ namespace Undelete.API
         static Service()
         {
             m_htCallData = new Hashtable();
-            m_htStringAllocations = new Hashtable();
-            m_htMemAllocations = new Hashtable();
+            m_htStringAllocations = Hashtable.Synchronized(new Hashtable());
+            m_htMemAllocations = Hashtable.Synchronized(new Hashtable());
             m_htCallback = new Hashtable();
             m_propertyTable = new Hashtable();
-            m_computernameHandleTable = new Hashtable();
+            m_computernameHandleTable = Hashtable.Synchronized(new Hashtable());
             m_incomingDataQueue = new Queue<OutDataStructWarrper>();
             m_responseQueueSyncObject = new object();
             // Kept in a static field for the life of the process, because its function pointer is
@@ -652,8 +652,13 @@ namespace Undelete.API
                     PIData data = null;
                     lock (m_piSyncObject)
                     {
+                        // The flag is cleared under the same lock AddPushinstallWorkItem takes, so
+                        // an item queued after this check always starts a new worker.
                         if (m_piQueue.Count == 0)
+                        {
+                            m_piThreadRunning = false;
                             break;
+                        }
                         data = m_piQueue.Dequeue();
                     }
 
@@ -678,11 +683,13 @@ namespace Undelete.API
                     }
                 } // while
             }
-            finally
+            catch
             {
-                // Cleared in finally, so an exception from an install or a callback still lets the
-                // next AddPushinstallWorkItem start a new worker.
-                m_piThreadRunning = false;
+                // Cleared when an install or a callback throws, so the next AddPushinstallWorkItem
+                // still starts a new worker.
+                lock (m_piSyncObject)
+                    m_piThreadRunning = false;
+                throw;
             }
         }
 
@@ -1003,7 +1010,7 @@ namespace Undelete.API
             try
             {
                 InputDataStruct structInput = GetStartInputStruct(CallType.DeleteDirectoryCallType, 10);
-                structInput.input = AllocMemory(guid, Marshal.SizeOf(typeof(DeleteRecoveryBinFileInputData)));
+                structInput.input = AllocMemory(guid, Marshal.SizeOf(typeof(DeleteRecoveryBinDirectoryInputData)));
                 structInput.uiCntStruct = 1;
                 Marshal.StructureToPtr(inputParam, structInput.input, false);
                 AddOperationHandle(structInput.uiOperationHandle, callBack);
@@ -2083,6 +2090,8 @@ namespace Undelete.API
                 Marshal.StructureToPtr(inputParam, structInput.input, false);
 
                 AddOperationHandle(structInput.uiOperationHandle, callBack);
+                // Lets HandleSetPropertyCallBack record an error on this machine's cache entry.
+                m_computernameHandleTable[structInput.uiOperationHandle] = GetComputerNameForProperty(inputParam.computerName);
 
                 IntPtr ptr = AllocMemory(guid, Marshal.SizeOf(structInput));
                 Marshal.StructureToPtr(structInput, ptr, false);
@@ -2204,15 +2213,14 @@ namespace Undelete.API
                 structInput.input = AllocMemoryForBSTR(guid, computerName);
 
                 AddOperationHandle(structInput.uiOperationHandle, callBack);
+                // Records which machine this handle asks about, so the property handlers can store
+                // the answer under the right cache key. It is recorded before the request is sent,
+                // so even a reply that comes back at once finds it.
+                m_computernameHandleTable[structInput.uiOperationHandle] = machineName;
 
                 IntPtr ptr = AllocMemory(guid, Marshal.SizeOf(structInput));
                 Marshal.StructureToPtr(structInput, ptr, false);
                 Proxy.StartOperation(ptr, machineName);
-
-                // Records which machine this handle asks about, so the property handlers can store
-                // the answer under the right cache key. A handler that runs before this line is
-                // reached falls back to "LOCALHOST".
-                m_computernameHandleTable[structInput.uiOperationHandle] = machineName;
 
             
                 return structInput.uiOperationHandle;
@@ -2821,6 +2829,7 @@ namespace Undelete.API
                 {
                     Marshal.FreeHGlobal(stack.Pop());
                 }
+                m_htMemAllocations.Remove(guid);
             }
 
             if (m_htStringAllocations[guid] != null)
@@ -2830,6 +2839,7 @@ namespace Undelete.API
                 {
                     Marshal.FreeBSTR(stack.Pop());
                 }
+                m_htStringAllocations.Remove(guid);
             }
         }
 
@@ -3141,8 +3151,8 @@ namespace Undelete.API
                     // Each drive is one "<...>" segment. Group 1 includes the angle brackets, so
                     // FromString receives, for example, "<x>" for the input "<x><y>", and the
                     // input produces two entries. The number of entries comes from the string, not
-                    // from NumOfDrives.
-                    string str = input.IndividualDriveSettings;
+                    // from NumOfDrives. A null string gives no entries.
+                    string str = input.IndividualDriveSettings ?? "";
                     MatchCollection matches = _regDrives.Matches(str);
                     foreach (Match match in matches)
                     {
@@ -3391,18 +3401,27 @@ namespace Undelete.API
         }
 
         /// <summary>
-        /// Copies the file at dir over setup.exe in the ServerInstallDir folder, or its X64
-        /// subfolder for x64. It does nothing when the two paths match, compared without case. The
-        /// key must exist and be writable, or the registry calls throw.
+        /// Copies the file at dir over setup.exe in the edition's install folder (ClientInstallDir
+        /// for Client, ServerInstallDir otherwise), or its X64 subfolder for x64. It does nothing
+        /// when the two paths match, compared without case. The key must exist and be writable, or
+        /// the registry calls throw.
         /// </summary>
         public static void SetInstallDir(UndeleteEdition edition, Platform platform, string dir)
         {
-            var registryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(ProductDefines.PDT_REG_PATH, true);
+            using var registryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(ProductDefines.PDT_REG_PATH, true);
             string name = "ServerInstallDir";
+            if (edition == UndeleteEdition.Client)
+            {
+                name = "ClientInstallDir";
+            }
             string path = registryKey.GetValue(name).ToString();
+            if (!path.EndsWith("\\"))
+            {
+                path = path + "\\";
+            }
             if (platform == Platform.x64)
             {
-                path = path + "\\X64\\";
+                path = path + "X64\\";
             }
             path = path + "setup.exe";
 
@@ -3424,7 +3443,7 @@ namespace Undelete.API
         /// </summary>
         public static string GetInstallDir(UndeleteEdition edition, Platform platform)
         {
-            var registryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(ProductDefines.PDT_REG_PATH);
+            using var registryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(ProductDefines.PDT_REG_PATH);
             string name = "ServerInstallDir";
             string result = "";
             if (edition == UndeleteEdition.Client)
@@ -3458,7 +3477,7 @@ namespace Undelete.API
         /// </summary>
         public static string GetCommonInstallDir(UndeleteEdition edition, Platform platform)
         {
-            var registryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(ProductDefines.PDT_REG_PATH);
+            using var registryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(ProductDefines.PDT_REG_PATH);
             string name = "ProInstallDir";
             if (edition == UndeleteEdition.Client)
             {
@@ -3482,7 +3501,7 @@ namespace Undelete.API
         /// </summary>
         public static string GetUndeleteDir()
         {
-            var registryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(ProductDefines.PDT_REG_PATH);
+            using var registryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(ProductDefines.PDT_REG_PATH);
             string pathKey = "PathName";
             string path = registryKey.GetValue(pathKey).ToString();
             return path;
