@@ -102,6 +102,7 @@ public class DataLayerTests
         var events = Perform(req, () => req.PerformRequestList(
             [new RestoreFileParameters(files[0].OriginalLocation, files[0]), new RestoreFileParameters(r.At("out"), files[1])], files[0].ComputerName), 2);
         Assert.Equal([("a.txt", 0), ("b.txt", 0)], events.Select(e => (((RestoreFileOutput)e.Data).FileName, e.ErrorCode)).Order());
+        Assert.Equal([(true, false, HourAgo), (false, true, HourAgo)], events.Select(e => (e.HasNewContent, e.LastCall, ((RestoreFileOutput)e.Data).FileDeletedTime)));
         Assert.Equal("aaa", File.ReadAllText(r.At("volumes/C/docs/a.txt")));
         Assert.Equal("bee", File.ReadAllText(r.At("out/b.txt")));
         Assert.Empty(r.Files("bin/C/docs"));
@@ -128,6 +129,7 @@ public class DataLayerTests
         var del = M.RequestDeleteFileFromRecoveryBinManager;
         var events = Perform(del, () => del.PerformRequestList(files, files[0].ComputerName), 2);
         Assert.Equal([("a.txt", 0), ("b.txt", 0)], events.Select(e => (((DeleteFromRecoveryBinOutput)e.Data).FileName, e.ErrorCode)).Order());
+        Assert.Equal([(true, false, HourAgo), (false, true, HourAgo)], events.Select(e => (e.HasNewContent, e.LastCall, ((DeleteFromRecoveryBinOutput)e.Data).FileDeletedTime)));
         Assert.Equal(["keep.txt"], InFolder(Docs).Select(f => f.Name));
 
         // A folder deleted from the bin is gone when its parent is listed again.

@@ -62,13 +62,15 @@ namespace Priritix.Undelete.UI.DataInterface
             d.FileState = output.FileState;
             d.RecoveryBinPath = output.RecoveryBinPath;
             d.IsFromVersionWindow = output.IsFromVersionWindow == 1;
-            // A zero time becomes DateTime.MinValue, and a time that will not convert is caught
-            // and turned into MinValue too.
-            try { d.FileDeletedTime = output.FileDeletedTime == 0 ? new DateTime() : Convert.ToDateTime(output.FileDeletedTime); }
+            // The time is a FILETIME. A zero time becomes DateTime.MinValue, and a time out of
+            // DateTime's range is caught and turned into MinValue too.
+            try { d.FileDeletedTime = output.FileDeletedTime == 0 ? new DateTime() : DateTime.FromFileTime(output.FileDeletedTime); }
             catch { d.FileDeletedTime = new DateTime(); }
-            // Every result is reported as a first, unfinished batch, whatever the completion flag
-            // says.
-            DataChanged(data.uiOperationHandle, true, false, data.errorCode, data.ErrorMessage, d);
+            // Only the first result is flagged as first, and the one with the completion flag set
+            // as the last.
+            bool firstCall = _isFirstCallback;
+            _isFirstCallback = false;
+            DataChanged(data.uiOperationHandle, firstCall, data.bComplete == 1, data.errorCode, data.ErrorMessage, d);
         }
         #endregion
         #region Task [Request] Methods

@@ -110,10 +110,9 @@ namespace Priritix.Undelete.UI.DataInterface
                         fullParentDirectory: _fullParentDirectory
                         );
                     list.Add(file);
-                    // The pointer only moves on records with a file name, so a record with a null
-                    // name is read again on the next pass.
-                    ptr = new IntPtr(ptr.ToInt64() + Marshal.SizeOf(typeof(GetDeletedFileListOutputData)));
                 }
+                // The pointer moves past every record, so a record with a null name is skipped.
+                ptr = new IntPtr(ptr.ToInt64() + Marshal.SizeOf(typeof(GetDeletedFileListOutputData)));
             }
             return list;
         }

@@ -67,10 +67,9 @@ namespace Priritix.Undelete.UI.DataInterface
                         version: i + 1
                         );
                     _output.Add(file);
-                    // As in the deleted-file search, the pointer only moves on records with a file
-                    // name.
-                    ptr = new IntPtr(ptr.ToInt64() + System.Runtime.InteropServices.Marshal.SizeOf(typeof(GetFileVersionsOutputData)));
                 }
+                // As in the deleted-file search, the pointer moves past every record.
+                ptr = new IntPtr(ptr.ToInt64() + System.Runtime.InteropServices.Marshal.SizeOf(typeof(GetFileVersionsOutputData)));
             }
         }
         #endregion

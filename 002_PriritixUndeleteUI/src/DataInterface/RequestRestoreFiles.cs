@@ -108,16 +108,18 @@ namespace Priritix.Undelete.UI.DataInterface
             retval.RecoveryBinPath = output.RecoveryBinPath;
             try
             {
-                // A zero deletion time, or one Convert.ToDateTime rejects, falls back to
-                // default(DateTime) instead of failing the whole callback.
-                retval.FileDeletedTime = (output.FileDeletedTime == 0) ? new DateTime() : Convert.ToDateTime(output.FileDeletedTime);
+                // The deletion time is a FILETIME; a zero one, or one out of DateTime's range, falls
+                // back to default(DateTime) instead of failing the whole callback.
+                retval.FileDeletedTime = (output.FileDeletedTime == 0) ? new DateTime() : DateTime.FromFileTime(output.FileDeletedTime);
             }
             catch
             {
                 retval.FileDeletedTime = new DateTime();
             }
 
-            DataChanged(data.uiOperationHandle, true, false, data.errorCode, data.ErrorMessage, retval);
+            bool firstCall = _isFirstCallback;
+            _isFirstCallback = false;
+            DataChanged(data.uiOperationHandle, firstCall, data.bComplete == 1, data.errorCode, data.ErrorMessage, retval);
         }
 
         public override void CopyResponseData(OutDataStruct data)
