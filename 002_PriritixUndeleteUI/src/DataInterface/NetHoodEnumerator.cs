@@ -9,7 +9,8 @@ namespace Priritix.Undelete.UI.DataInterface
   /// <summary>
   /// Walks the Windows network neighbourhood (provider, then domains, then computers, then shares)
   /// and caches each domain and computer by name, because the computer and share lookups need those
-  /// cached records as parents. The native buffers it allocates are kept until Dispose.
+  /// cached records as parents. The native buffers it allocates are kept until the same node is
+  /// enumerated again, or until Dispose.
   /// </summary>
   public class NetHoodEnumerator : IDisposable
   {
@@ -146,58 +147,66 @@ namespace Priritix.Undelete.UI.DataInterface
       bool hasEnumHandle = OpenNetHoodEnum(desiredNodeType, netResource, out bufferHandle, out enumHandle);
       if (hasEnumHandle)
       {
-        // -1 asks WNetEnumResource for as many entries as fit in the buffer. On return it holds
-        // the count actually written.
-        int numItems = -1;
-        NetHoodNativeMethods.ResourceDisplayType resourceType;
-        while (true)
+        try
         {
-          SystemErrorCode err = (SystemErrorCode)NetHoodNativeMethods.WNetEnumResource(enumHandle, ref numItems, bufferHandle, ref buffSize);
-          if (err == SystemErrorCode.None)
+          // -1 asks WNetEnumResource for as many entries as fit in the buffer. On return it holds
+          // the count actually written.
+          int numItems = -1;
+          NetHoodNativeMethods.ResourceDisplayType resourceType;
+          while (true)
           {
-            for (int i = 0; i < numItems; ++i)
+            SystemErrorCode err = (SystemErrorCode)NetHoodNativeMethods.WNetEnumResource(enumHandle, ref numItems, bufferHandle, ref buffSize);
+            if (err == SystemErrorCode.None)
             {
-              // The entries sit back to back in the buffer, so entry i starts i * NetResourceSize
-              // bytes after the start.
-              IntPtr pOffset = new IntPtr(bufferHandle.ToInt64() + (NetHoodNativeMethods.NetResourceSize * i));
-              netResource = (NetHoodNativeMethods.NETRESOURCE)Marshal.PtrToStructure(pOffset, NetHoodNativeMethods.NetResourceType);
-              resourceType = (NetHoodNativeMethods.ResourceDisplayType)netResource.dwDisplayType;
+              for (int i = 0; i < numItems; ++i)
+              {
+                // The entries sit back to back in the buffer, so entry i starts i * NetResourceSize
+                // bytes after the start.
+                IntPtr pOffset = new IntPtr(bufferHandle.ToInt64() + (NetHoodNativeMethods.NetResourceSize * i));
+                netResource = (NetHoodNativeMethods.NETRESOURCE)Marshal.PtrToStructure(pOffset, NetHoodNativeMethods.NetResourceType);
+                resourceType = (NetHoodNativeMethods.ResourceDisplayType)netResource.dwDisplayType;
 
-              if (resourceType == NetHoodNativeMethods.ResourceDisplayType.Network)
-              {
-                // Providers other than the Microsoft network one are skipped. The first match is
-                // stored as the provider record, and the rest of this batch is dropped.
-                if (netResource.provider != NetHoodNativeMethods.MicrosoftNetworkProvider)
+                if (resourceType == NetHoodNativeMethods.ResourceDisplayType.Network)
                 {
-                  continue;
+                  // Providers other than the Microsoft network one are skipped. The first match is
+                  // stored as the provider record, and the rest of this batch is dropped.
+                  if (netResource.provider != NetHoodNativeMethods.MicrosoftNetworkProvider)
+                  {
+                    continue;
+                  }
+                  _providerResource = netResource;
+                  yield return new FileSystemItem(netResource.remoteName, desiredNodeType);
+                  break;
                 }
-                _providerResource = netResource;
-                yield return new FileSystemItem(netResource.remoteName, desiredNodeType);
-                break;
-              }
-              else
-              {
+                else
+                {
                 
-                // Strips a leading "\\" so that "\\HOST" is cached and shown as "HOST". The
-                // dictionary keys therefore hold the name without the prefix.
-                string name = netResource.remoteName.StartsWith(@"\\") ? netResource.remoteName.Substring(2) : netResource.remoteName;
-                FileSystemItem item = new FileSystemItem(name, desiredNodeType);
-                if (resourceType == NetHoodNativeMethods.ResourceDisplayType.Domain)
-                {
-                  _domainResourceDict[item.Name] = netResource;
+                  // Strips a leading "\\" so that "\\HOST" is cached and shown as "HOST". The
+                  // dictionary keys therefore hold the name without the prefix.
+                  string name = netResource.remoteName.StartsWith(@"\\") ? netResource.remoteName.Substring(2) : netResource.remoteName;
+                  FileSystemItem item = new FileSystemItem(name, desiredNodeType);
+                  if (resourceType == NetHoodNativeMethods.ResourceDisplayType.Domain)
+                  {
+                    _domainResourceDict[item.Name] = netResource;
+                  }
+                  else if (resourceType == NetHoodNativeMethods.ResourceDisplayType.Server)
+                  {
+                    _computerResourceDict[item.Name] = netResource;
+                  }
+                  yield return item;
                 }
-                else if (resourceType == NetHoodNativeMethods.ResourceDisplayType.Server)
-                {
-                  _computerResourceDict[item.Name] = netResource;
-                }
-                yield return item;
               }
             }
+            else
+            {
+              break;
+            }       
           }
-          else
-          {
-            break;
-          }       
+        }
+        finally
+        {
+          // The enumeration handle is closed when the loop ends or the caller stops iterating.
+          NetHoodNativeMethods.WNetCloseEnum(enumHandle);
         }
       }
     }
@@ -227,20 +236,26 @@ namespace Priritix.Undelete.UI.DataInterface
       try
       {
         bufferHandle = Marshal.AllocHGlobal((128*1024));
+        IntPtr oldBufferHandle;
+        // A buffer recorded by an earlier enumeration of the same node is freed before it is
+        // replaced.
         switch(desiredNodeType)
         {
           case FileSystemObjectType.NetworkProvider:
+            ReleaseMemory(_providerBufferPointer, desiredNodeType);
             _providerBufferPointer = bufferHandle;
             break;
           case FileSystemObjectType.Domain:
+            ReleaseMemory(_domainBufferPointer, desiredNodeType);
             _domainBufferPointer = bufferHandle;
             break;
           case FileSystemObjectType.Computer:
-            // The key is the parent's remoteName. A second enumeration of the same parent
-            // overwrites the earlier pointer here.
+            // The key is the parent's remoteName.
+            if (_computerBufferDict.TryGetValue(parentResource.remoteName, out oldBufferHandle)) ReleaseMemory(oldBufferHandle, desiredNodeType);
             _computerBufferDict[parentResource.remoteName] = bufferHandle;
             break;
           case FileSystemObjectType.NetworkShare:
+            if (_shareBufferDict.TryGetValue(parentResource.remoteName, out oldBufferHandle)) ReleaseMemory(oldBufferHandle, desiredNodeType);
             _shareBufferDict[parentResource.remoteName] = bufferHandle;
             break;
         }

@@ -152,14 +152,15 @@ namespace Priritix.Undelete.UI.DataInterface
     }
 
     /// <summary>
-    /// Only the licence request is cancelled. A credentials request still in progress can still
-    /// finish.
+    /// Cancels the licence request and any credentials request still in progress, whose success
+    /// would otherwise send the licence request again for the cleared computer name.
     /// </summary>
     public void CancelConnect()
     {
       if (IsConnecting)
       {
         _requestLicense.CancelRequest();
+        _sendCredentials.CancelRequest();
       }
       _newComputer = "";
     }

@@ -74,13 +74,14 @@ namespace Priritix.Undelete.UI.DataInterface
     {
       if (IsRequestInProgress)
       {
-        // CancelOperation is given the operation id before Clear resets it. The notification that
-        // follows is logged with id 0.
+        // CancelOperation is given the operation id before Clear resets it. The id is kept so
+        // that the notification that follows carries it too.
+        UInt32 opId = _opId;
         Service.CancelOperation(_opId);
         Clear();
         if (notifyUI)
         {
-          DataChanged(_opId, true, true);
+          DataChanged(opId, true, true);
         }
       }
     }

@@ -47,5 +47,8 @@ namespace Priritix.Interop
 
         [DllImport("mpr.dll", CharSet = CharSet.Unicode)]
         public static extern int WNetEnumResource(IntPtr hEnum, ref int count, IntPtr buffer, ref int bufferSize);
+
+        [DllImport("mpr.dll", CharSet = CharSet.Unicode)]
+        public static extern int WNetCloseEnum(IntPtr hEnum);
     }
 }
