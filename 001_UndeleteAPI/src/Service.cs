@@ -871,7 +871,7 @@ namespace Undelete.API
         /// count. The delegate lives in a static field, so the garbage collector cannot collect it
         /// while the engine still holds the function pointer.
         /// </summary>
-        static InputDataStruct GetStartInputStruct(CallType callType, uint handle)
+        static InputDataStruct GetStartInputStruct(CallType callType)
         {
             InputDataStruct structInput = new InputDataStruct();
             structInput.uiOperationHandle = GetOperationHandle();
@@ -892,7 +892,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.RefreshCallType, 1);
+                InputDataStruct structInput = GetStartInputStruct(CallType.RefreshCallType);
 
                 IntPtr ptr = AllocMemory(guid, Marshal.SizeOf(structInput));
                 Marshal.StructureToPtr(structInput, ptr, false);
@@ -917,7 +917,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.RescueFileCallType, 2);
+                InputDataStruct structInput = GetStartInputStruct(CallType.RescueFileCallType);
 
                 uint count = (uint)inputParams.Count;
                 structInput.input = AllocMemory(guid, (int)count * Marshal.SizeOf(typeof(RestoreFileInputData)));
@@ -958,7 +958,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.RescueFileCallType, 2);
+                InputDataStruct structInput = GetStartInputStruct(CallType.RescueFileCallType);
                 structInput.input = AllocMemory(guid, Marshal.SizeOf(typeof(RestoreFileInputData)));
                 structInput.uiCntStruct = 1;
                 Marshal.StructureToPtr(inputParam, structInput.input, false);
@@ -986,7 +986,7 @@ namespace Undelete.API
             Guid guid = Guid.NewGuid();
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.UEUndeleteFilesCallType, 22);
+                InputDataStruct structInput = GetStartInputStruct(CallType.UEUndeleteFilesCallType);
                 structInput.input = AllocMemory(guid, Marshal.SizeOf(typeof(RestoreFileFromFreeSpaceInputData)));
                 structInput.uiCntStruct = 1;
                 Marshal.StructureToPtr(inputParam, structInput.input, false);
@@ -1009,7 +1009,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.DeleteDirectoryCallType, 10);
+                InputDataStruct structInput = GetStartInputStruct(CallType.DeleteDirectoryCallType);
                 structInput.input = AllocMemory(guid, Marshal.SizeOf(typeof(DeleteRecoveryBinDirectoryInputData)));
                 structInput.uiCntStruct = 1;
                 Marshal.StructureToPtr(inputParam, structInput.input, false);
@@ -1032,7 +1032,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.DeleteFileCallType, 3);
+                InputDataStruct structInput = GetStartInputStruct(CallType.DeleteFileCallType);
                 structInput.input = AllocMemory(guid, Marshal.SizeOf(typeof(DeleteRecoveryBinFileInputData)));
                 structInput.uiCntStruct = 1;
                 Marshal.StructureToPtr(inputParam, structInput.input, false);
@@ -1059,7 +1059,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.DeleteFileCallType, 3);
+                InputDataStruct structInput = GetStartInputStruct(CallType.DeleteFileCallType);
 
                 uint count = (uint)inputParams.Count;
                 structInput.input = AllocMemory(guid, (int)count * Marshal.SizeOf(typeof(DeleteRecoveryBinFileInputData)));
@@ -1091,7 +1091,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.DeleteAllFileCallType, 4);
+                InputDataStruct structInput = GetStartInputStruct(CallType.DeleteAllFileCallType);
 
                 IntPtr ptr = AllocMemory(guid, Marshal.SizeOf(structInput));
                 Marshal.StructureToPtr(structInput, ptr, false);
@@ -1110,7 +1110,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.SetNewPropertiesCallType, 5);
+                InputDataStruct structInput = GetStartInputStruct(CallType.SetNewPropertiesCallType);
 
                 IntPtr ptr = AllocMemory(guid, Marshal.SizeOf(structInput));
                 Marshal.StructureToPtr(structInput, ptr, false);
@@ -1129,7 +1129,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.GetCurrentPropertiesCallType, 6);
+                InputDataStruct structInput = GetStartInputStruct(CallType.GetCurrentPropertiesCallType);
 
                 IntPtr ptr = AllocMemory(guid, Marshal.SizeOf(structInput));
                 Marshal.StructureToPtr(structInput, ptr, false);
@@ -1151,7 +1151,7 @@ namespace Undelete.API
                 // the proxy then always receive a valid string.
                 if (computerName == null)
                     computerName = "";
-                InputDataStruct structInput = GetStartInputStruct(CallType.GetCurrentExclusionListCallType, 7);
+                InputDataStruct structInput = GetStartInputStruct(CallType.GetCurrentExclusionListCallType);
                 AddOperationHandle(structInput.uiOperationHandle, callBack);
 
                 // The BSTR is recorded under the guid and freed with FreeBSTR in the finally
@@ -1177,7 +1177,7 @@ namespace Undelete.API
         {
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.SetNewExclusionListCallType, 8);
+                InputDataStruct structInput = GetStartInputStruct(CallType.SetNewExclusionListCallType);
                 AddOperationHandle(structInput.uiOperationHandle, callBack);
 
                 structInput.input = AllocMemory(guid, Marshal.SizeOf(typeof(ExclusionListInputData)));
@@ -1199,7 +1199,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.GetDirectoryListCallType, 9);
+                InputDataStruct structInput = GetStartInputStruct(CallType.GetDirectoryListCallType);
 
                 structInput.input = AllocMemory(guid, Marshal.SizeOf(typeof(GetDirectoryListInputData)));
                 Marshal.StructureToPtr(dirListInput, structInput.input, false);
@@ -1222,7 +1222,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.GetLBFileListCallType, 17);
+                InputDataStruct structInput = GetStartInputStruct(CallType.GetLBFileListCallType);
 
                 structInput.input = AllocMemory(guid, Marshal.SizeOf(typeof(GetDirectoryListInputData)));
                 Marshal.StructureToPtr(dirListInput, structInput.input, false);
@@ -1246,7 +1246,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.GetLBDirectoryListCallType, 16);
+                InputDataStruct structInput = GetStartInputStruct(CallType.GetLBDirectoryListCallType);
 
                 structInput.input = AllocMemory(guid, Marshal.SizeOf(typeof(GetDirectoryListInputData)));
                 Marshal.StructureToPtr(dirListInput, structInput.input, false);
@@ -1270,7 +1270,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.DeleteDirectoryCallType, 10);
+                InputDataStruct structInput = GetStartInputStruct(CallType.DeleteDirectoryCallType);
 
                 IntPtr ptr = AllocMemory(guid, Marshal.SizeOf(structInput));
                 Marshal.StructureToPtr(structInput, ptr, false);
@@ -1289,7 +1289,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.RecoverDirectoryCallType, 11);
+                InputDataStruct structInput = GetStartInputStruct(CallType.RecoverDirectoryCallType);
                 structInput.input = AllocMemory(guid, Marshal.SizeOf(typeof(RestoreDirectoryInputData)));
                 Marshal.StructureToPtr(inputParam, structInput.input, false);
                 AddOperationHandle(structInput.uiOperationHandle, callBack);
@@ -1312,7 +1312,7 @@ namespace Undelete.API
             {
                 if (computerName == null)
                     computerName = "";
-                InputDataStruct structInput = GetStartInputStruct(CallType.GetVolumeListCallType, 12);
+                InputDataStruct structInput = GetStartInputStruct(CallType.GetVolumeListCallType);
                 structInput.input = AllocMemoryForBSTR(guid, computerName);
                 AddOperationHandle(structInput.uiOperationHandle, callBack);
 
@@ -1332,7 +1332,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.SearchBinCallType, 13);
+                InputDataStruct structInput = GetStartInputStruct(CallType.SearchBinCallType);
                 structInput.input = AllocMemory(guid, Marshal.SizeOf(typeof(GetDeletedFileListInputData)));
                 Marshal.StructureToPtr(filter, structInput.input, false);
                 AddOperationHandle(structInput.uiOperationHandle, callBack);
@@ -1355,7 +1355,7 @@ namespace Undelete.API
         {
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.UEGetDeletedFilesCallType, 21);
+                InputDataStruct structInput = GetStartInputStruct(CallType.UEGetDeletedFilesCallType);
                 structInput.input = AllocMemory(guid, Marshal.SizeOf(typeof(SearchFreeSpaceInputData)));
                 Marshal.StructureToPtr(filter, structInput.input, false);
                 AddOperationHandle(structInput.uiOperationHandle, callBack);
@@ -1376,7 +1376,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.SearchDeletedFileCallType, 14);
+                InputDataStruct structInput = GetStartInputStruct(CallType.SearchDeletedFileCallType);
 
                 IntPtr ptr = AllocMemory(guid, Marshal.SizeOf(structInput));
                 Marshal.StructureToPtr(structInput, ptr, false);
@@ -1394,7 +1394,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.SearchRecoverFileCallType, 15);
+                InputDataStruct structInput = GetStartInputStruct(CallType.SearchRecoverFileCallType);
 
                 IntPtr ptr = AllocMemory(guid, Marshal.SizeOf(structInput));
                 Marshal.StructureToPtr(structInput, ptr, false);
@@ -1413,7 +1413,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.GetLBFileListCallType, 17);
+                InputDataStruct structInput = GetStartInputStruct(CallType.GetLBFileListCallType);
 
                 IntPtr ptr = AllocMemory(guid, Marshal.SizeOf(structInput));
                 Marshal.StructureToPtr(structInput, ptr, false);
@@ -1431,7 +1431,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.VerifyPathCallType, 18);
+                InputDataStruct structInput = GetStartInputStruct(CallType.VerifyPathCallType);
 
                 IntPtr ptr = AllocMemory(guid, Marshal.SizeOf(structInput));
                 Marshal.StructureToPtr(structInput, ptr, false);
@@ -1455,7 +1455,7 @@ namespace Undelete.API
             {
                 string machineName = GetComputerNameForProperty(computerName);
 
-                InputDataStruct structInput = GetStartInputStruct(CallType.GetFileExtensionCallType, 19);
+                InputDataStruct structInput = GetStartInputStruct(CallType.GetFileExtensionCallType);
                 structInput.input = AllocMemoryForBSTR(guid, machineName);
 
                 AddOperationHandle(structInput.uiOperationHandle, callBack);
@@ -1478,7 +1478,7 @@ namespace Undelete.API
         {
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.SetFileExtensionCallType, 20);
+                InputDataStruct structInput = GetStartInputStruct(CallType.SetFileExtensionCallType);
 
                 // Sizes the block from the instance's marshalled type, which gives the same size
                 // as using the type itself.
@@ -1504,7 +1504,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.UEUndeleteFilesCallType, 22);
+                InputDataStruct structInput = GetStartInputStruct(CallType.UEUndeleteFilesCallType);
 
                 IntPtr ptr = AllocMemory(guid, Marshal.SizeOf(structInput));
                 Marshal.StructureToPtr(structInput, ptr, false);
@@ -1522,7 +1522,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.UEEngineShutdownCallType, 23);
+                InputDataStruct structInput = GetStartInputStruct(CallType.UEEngineShutdownCallType);
 
                 IntPtr ptr = AllocMemory(guid, Marshal.SizeOf(structInput));
                 Marshal.StructureToPtr(structInput, ptr, false);
@@ -1540,7 +1540,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.UEUndeletedCallType, 24);
+                InputDataStruct structInput = GetStartInputStruct(CallType.UEUndeletedCallType);
 
                 IntPtr ptr = AllocMemory(guid, Marshal.SizeOf(structInput));
                 Marshal.StructureToPtr(structInput, ptr, false);
@@ -1559,7 +1559,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.UEPartUndeletedCallType, 25);
+                InputDataStruct structInput = GetStartInputStruct(CallType.UEPartUndeletedCallType);
 
                 IntPtr ptr = AllocMemory(guid, Marshal.SizeOf(structInput));
                 Marshal.StructureToPtr(structInput, ptr, false);
@@ -1577,7 +1577,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.UERecordUnavailableCallType, 26);
+                InputDataStruct structInput = GetStartInputStruct(CallType.UERecordUnavailableCallType);
 
                 IntPtr ptr = AllocMemory(guid, Marshal.SizeOf(structInput));
                 Marshal.StructureToPtr(structInput, ptr, false);
@@ -1595,7 +1595,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.UEInsufficientPrivCallType, 27);
+                InputDataStruct structInput = GetStartInputStruct(CallType.UEInsufficientPrivCallType);
 
                 IntPtr ptr = AllocMemory(guid, Marshal.SizeOf(structInput));
                 Marshal.StructureToPtr(structInput, ptr, false);
@@ -1613,7 +1613,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.UEUndeletedAttribFailCallType, 28);
+                InputDataStruct structInput = GetStartInputStruct(CallType.UEUndeletedAttribFailCallType);
 
                 IntPtr ptr = AllocMemory(guid, Marshal.SizeOf(structInput));
                 Marshal.StructureToPtr(structInput, ptr, false);
@@ -1631,7 +1631,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.UEPartUndeleteAttribFailCallType, 29);
+                InputDataStruct structInput = GetStartInputStruct(CallType.UEPartUndeleteAttribFailCallType);
 
                 IntPtr ptr = AllocMemory(guid, Marshal.SizeOf(structInput));
                 Marshal.StructureToPtr(structInput, ptr, false);
@@ -1649,7 +1649,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.UENoFreeSpaceCallType, 30);
+                InputDataStruct structInput = GetStartInputStruct(CallType.UENoFreeSpaceCallType);
 
                 IntPtr ptr = AllocMemory(guid, Marshal.SizeOf(structInput));
                 Marshal.StructureToPtr(structInput, ptr, false);
@@ -1667,7 +1667,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.UEDialogBoxUpCallType, 31);
+                InputDataStruct structInput = GetStartInputStruct(CallType.UEDialogBoxUpCallType);
 
                 IntPtr ptr = AllocMemory(guid, Marshal.SizeOf(structInput));
                 Marshal.StructureToPtr(structInput, ptr, false);
@@ -1686,7 +1686,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.UEGetFileSystemCallType, 32);
+                InputDataStruct structInput = GetStartInputStruct(CallType.UEGetFileSystemCallType);
 
                 IntPtr ptr = AllocMemory(guid, Marshal.SizeOf(structInput));
                 Marshal.StructureToPtr(structInput, ptr, false);
@@ -1707,7 +1707,7 @@ namespace Undelete.API
             {
                 string machineName = GetComputerNameForProperty(computerName);
 
-                InputDataStruct structInput = GetStartInputStruct(CallType.CtlGetWipeProgCallType, 33);
+                InputDataStruct structInput = GetStartInputStruct(CallType.CtlGetWipeProgCallType);
 
                 structInput.input = AllocMemoryForBSTR(guid, machineName);
 
@@ -1729,7 +1729,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.CtlGetWipeStatusCallType, 34);
+                InputDataStruct structInput = GetStartInputStruct(CallType.CtlGetWipeStatusCallType);
 
                 IntPtr ptr = AllocMemory(guid, Marshal.SizeOf(structInput));
                 Marshal.StructureToPtr(structInput, ptr, false);
@@ -1747,7 +1747,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.CtlStartManualWipeCallType, 35);
+                InputDataStruct structInput = GetStartInputStruct(CallType.CtlStartManualWipeCallType);
 
                 IntPtr ptr = AllocMemory(guid, Marshal.SizeOf(structInput));
                 Marshal.StructureToPtr(structInput, ptr, false);
@@ -1765,7 +1765,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.CtlCancelManualWipeCallType, 36);
+                InputDataStruct structInput = GetStartInputStruct(CallType.CtlCancelManualWipeCallType);
                 structInput.input = AllocMemory(guid, Marshal.SizeOf(typeof(WipeFreeSpaceCancelInput)));
                 Marshal.StructureToPtr(inputParam, structInput.input, false);
                 AddOperationHandle(structInput.uiOperationHandle, callBack);
@@ -1786,7 +1786,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.GetCommonBinCallType, 37);
+                InputDataStruct structInput = GetStartInputStruct(CallType.GetCommonBinCallType);
 
                 IntPtr ptr = AllocMemory(guid, Marshal.SizeOf(structInput));
                 Marshal.StructureToPtr(structInput, ptr, false);
@@ -1807,7 +1807,7 @@ namespace Undelete.API
             {
                 string machineName = GetComputerNameForProperty(computerName);
 
-                InputDataStruct structInput = GetStartInputStruct(CallType.GetLicenseDataCallType, 48);
+                InputDataStruct structInput = GetStartInputStruct(CallType.GetLicenseDataCallType);
 
                 structInput.input = AllocMemoryForBSTR(guid, machineName);
 
@@ -1831,7 +1831,7 @@ namespace Undelete.API
             {
                 if (computerName == null)
                     computerName = "";
-                InputDataStruct structInput = GetStartInputStruct(CallType.GetRecoveryBinListCallType, 38);
+                InputDataStruct structInput = GetStartInputStruct(CallType.GetRecoveryBinListCallType);
                 structInput.input = AllocMemoryForBSTR(guid, computerName);
 
                 AddOperationHandle(structInput.uiOperationHandle, callBack);
@@ -1854,7 +1854,7 @@ namespace Undelete.API
             {
                 if (computerName == null)
                     computerName = "";
-                InputDataStruct structInput = GetStartInputStruct(CallType.GetConnectedRemoteSharesCallType, 43);
+                InputDataStruct structInput = GetStartInputStruct(CallType.GetConnectedRemoteSharesCallType);
                 structInput.input = AllocMemoryForBSTR(guid, computerName);
 
                 AddOperationHandle(structInput.uiOperationHandle, callBack);
@@ -1875,7 +1875,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.ReconnectRemoteShareCallType, 44);
+                InputDataStruct structInput = GetStartInputStruct(CallType.ReconnectRemoteShareCallType);
                 structInput.input = AllocMemory(guid, Marshal.SizeOf(typeof(ReconnectRemoteShareInputData)));
                 Marshal.StructureToPtr(inputParam, structInput.input, false);
 
@@ -1897,7 +1897,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.CreateNewRemoteShareCallType, 45);
+                InputDataStruct structInput = GetStartInputStruct(CallType.CreateNewRemoteShareCallType);
                 structInput.input = AllocMemory(guid, Marshal.SizeOf(typeof(CreateNewRemoteShareInputData)));
                 Marshal.StructureToPtr(inputParam, structInput.input, false);
 
@@ -1920,7 +1920,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.DisconnectRemoteShareCallType, 46);
+                InputDataStruct structInput = GetStartInputStruct(CallType.DisconnectRemoteShareCallType);
                 structInput.input = AllocMemory(guid, Marshal.SizeOf(typeof(DisconnectRemoteShareInputData)));
                 Marshal.StructureToPtr(inputParam, structInput.input, false);
 
@@ -1948,7 +1948,7 @@ namespace Undelete.API
             {
                 if (computerName == null)
                     computerName = "";
-                InputDataStruct structInput = GetStartInputStruct(CallType.DeleteAllFileCallType, 4);
+                InputDataStruct structInput = GetStartInputStruct(CallType.DeleteAllFileCallType);
                 structInput.input = AllocMemoryForBSTR(guid, computerName);
                 AddOperationHandle(structInput.uiOperationHandle, callBack);
 
@@ -1968,7 +1968,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.ConnectRemoteMachineCallType, 52);
+                InputDataStruct structInput = GetStartInputStruct(CallType.ConnectRemoteMachineCallType);
                 structInput.input = AllocMemory(guid, Marshal.SizeOf(typeof(RemoteConnectInput)));
                 Marshal.StructureToPtr(inputParam, structInput.input, false);
                 AddOperationHandle(structInput.uiOperationHandle, callBack);
@@ -1993,7 +1993,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.CtlStartManualWipeCallType, 35);
+                InputDataStruct structInput = GetStartInputStruct(CallType.CtlStartManualWipeCallType);
                 structInput.input = AllocMemory(guid, Marshal.SizeOf(typeof(WipeFreeSpaceInputData)));
                 Marshal.StructureToPtr(inputParam, structInput.input, false);
                 AddOperationHandle(structInput.uiOperationHandle, callBack);
@@ -2019,7 +2019,7 @@ namespace Undelete.API
             {
                 if (computerName == null)
                     computerName = "";
-                InputDataStruct structInput = GetStartInputStruct(CallType.GetApplicationStatistics, 42);
+                InputDataStruct structInput = GetStartInputStruct(CallType.GetApplicationStatistics);
                 structInput.input = AllocMemoryForBSTR(guid, computerName);
 
                 AddOperationHandle(structInput.uiOperationHandle, callBack);
@@ -2084,7 +2084,7 @@ namespace Undelete.API
         {
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.SetNewPropertiesCallType, 5);
+                InputDataStruct structInput = GetStartInputStruct(CallType.SetNewPropertiesCallType);
 
                 structInput.input = AllocMemory(guid, Marshal.SizeOf(typeof(PropertyInputData)));
                 Marshal.StructureToPtr(inputParam, structInput.input, false);
@@ -2139,7 +2139,7 @@ namespace Undelete.API
 
                 string machineName = GetComputerNameForProperty(computerName);
 
-                InputDataStruct structInput = GetStartInputStruct( CallType.GetCurrentPropertiesCallType, 6);
+                InputDataStruct structInput = GetStartInputStruct(CallType.GetCurrentPropertiesCallType);
 
                 structInput.input = AllocMemoryForBSTR(guid, computerName);
 
@@ -2209,7 +2209,7 @@ namespace Undelete.API
                     }
                 }
 
-                InputDataStruct structInput = GetStartInputStruct( CallType.GetCurrentPropertiesCallType, 6);
+                InputDataStruct structInput = GetStartInputStruct(CallType.GetCurrentPropertiesCallType);
                 structInput.input = AllocMemoryForBSTR(guid, computerName);
 
                 AddOperationHandle(structInput.uiOperationHandle, callBack);
@@ -2238,7 +2238,7 @@ namespace Undelete.API
 
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.GetFileVersionsCallType, 47);
+                InputDataStruct structInput = GetStartInputStruct(CallType.GetFileVersionsCallType);
                 structInput.input = AllocMemory(guid, Marshal.SizeOf(typeof(GetFileVersionsInputData)));
                 Marshal.StructureToPtr(inputParam, structInput.input, false);
 
@@ -2260,7 +2260,7 @@ namespace Undelete.API
         {
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.AddApplicationExtensions, 40);
+                InputDataStruct structInput = GetStartInputStruct(CallType.AddApplicationExtensions);
                 structInput.input = AllocMemory(guid, Marshal.SizeOf(typeof(ApplicationExtensionInputData)));
                 Marshal.StructureToPtr(inputParam, structInput.input, false);
 
@@ -2285,7 +2285,7 @@ namespace Undelete.API
         {
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.AddApplicationExtensions, 40);
+                InputDataStruct structInput = GetStartInputStruct(CallType.AddApplicationExtensions);
                 structInput.input = inputParam;
                 structInput.uiCntStruct = count;
                 AddOperationHandle(structInput.uiOperationHandle, callBack);
@@ -2313,7 +2313,7 @@ namespace Undelete.API
             Guid guid = Guid.NewGuid();
             try
             {
-                InputDataStruct structInput = GetStartInputStruct(CallType.SetApplicationExtensionListCallType, 50);
+                InputDataStruct structInput = GetStartInputStruct(CallType.SetApplicationExtensionListCallType);
                 structInput.input = AllocMemory(guid, Marshal.SizeOf(inputParam));
                 Marshal.StructureToPtr(inputParam, structInput.input, false);
                 structInput.uiCntStruct = 1;
@@ -2337,7 +2337,7 @@ namespace Undelete.API
             {
                 if (computerName == null)
                     computerName = "";
-                InputDataStruct structInput = GetStartInputStruct(CallType.GetApplicationExtensionList, 39);
+                InputDataStruct structInput = GetStartInputStruct(CallType.GetApplicationExtensionList);
                 structInput.input = AllocMemoryForBSTR(guid, computerName);
                 AddOperationHandle(structInput.uiOperationHandle, callBack);
 
@@ -2365,7 +2365,7 @@ namespace Undelete.API
             {
                 computerName = GetComputerNameForProperty(computerName);
 
-                InputDataStruct structInput = GetStartInputStruct(CallType.GetVolumeInfoListCallType, 49);
+                InputDataStruct structInput = GetStartInputStruct(CallType.GetVolumeInfoListCallType);
                 structInput.input = AllocMemoryForBSTR(guid, computerName);
                 AddOperationHandle(structInput.uiOperationHandle, callBack);
 
