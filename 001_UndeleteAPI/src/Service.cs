@@ -2739,10 +2739,10 @@ namespace Undelete.API
             StringBuilder sb = new StringBuilder();
             foreach (string str in strs)
             {
-                string sss = str.Trim();
-                if (sss.Length > 0)
+                string trimmed = str.Trim();
+                if (trimmed.Length > 0)
                 {
-                    sb.Append(sss + "|");
+                    sb.Append(trimmed + "|");
                 }
             }
             // Removes the '|' left after the last entry.
@@ -2762,9 +2762,9 @@ namespace Undelete.API
         /// </summary>
         static double GetDoubleFromIntPtr(IntPtr ptr)
         {
-            double[] dd = new double[1];
-            Marshal.Copy( ptr, dd, 0, 1 );
-            return dd[0];
+            double[] value = new double[1];
+            Marshal.Copy( ptr, value, 0, 1 );
+            return value[0];
         }
         /// <summary>
         /// Reads the pointer's own value, not memory it points to. Any nonzero value is true.
@@ -2938,10 +2938,10 @@ namespace Undelete.API
             string[] list = input.Split(new char[] { '|' });
             foreach (string line in list)
             {
-                string sss = line.Trim();
-                if (sss.Length > 0)
+                string trimmed = line.Trim();
+                if (trimmed.Length > 0)
                 {
-                    result.Add(sss);
+                    result.Add(trimmed);
                 }
             }
             return result;
@@ -2956,7 +2956,7 @@ namespace Undelete.API
         {
             if (data.output != IntPtr.Zero && data.errorCode == 0)
             {
-                PropertyInputData propDataPtr = (PropertyInputData)Marshal.PtrToStructure(data.output, typeof(PropertyInputData));
+                PropertyInputData propData = (PropertyInputData)Marshal.PtrToStructure(data.output, typeof(PropertyInputData));
 
                 // "" maps to "LOCALHOST". It is used when this handle was not recorded with a
                 // machine name.
@@ -2966,9 +2966,9 @@ namespace Undelete.API
                     machineName = m_computernameHandleTable[data.uiOperationHandle] as string;
                 }
 
-                propDataPtr.computerName = machineName;
+                propData.computerName = machineName;
 
-                SaveProperties(propDataPtr, false, data.errorCode);
+                SaveProperties(propData, false, data.errorCode);
             }
             else
             {
@@ -2980,23 +2980,23 @@ namespace Undelete.API
 
                 if (data.output == IntPtr.Zero)
                 {
-                    PropertyInputData pp = new PropertyInputData();
-                    pp.computerName = str;
+                    PropertyInputData emptyData = new PropertyInputData();
+                    emptyData.computerName = str;
                     if (data.errorCode != 0)
                     {
-                        SaveProperties(pp, false, data.errorCode);
+                        SaveProperties(emptyData, false, data.errorCode);
                     }
                     else
                     {
-                        SaveProperties(pp, false, 5);
+                        SaveProperties(emptyData, false, 5);
                     }
                 }
                 else
                 {
-                    PropertyInputData propDataPtr = (PropertyInputData)Marshal.PtrToStructure(data.output, typeof(PropertyInputData));
+                    PropertyInputData propData = (PropertyInputData)Marshal.PtrToStructure(data.output, typeof(PropertyInputData));
 
-                    propDataPtr.computerName = str;
-                    SaveProperties(propDataPtr, false, data.errorCode);
+                    propData.computerName = str;
+                    SaveProperties(propData, false, data.errorCode);
                 }
             }
             RemoveOperationHandle(data.uiOperationHandle);
@@ -3045,15 +3045,15 @@ namespace Undelete.API
             {
                 try
                 {
-                    PropertyInputData propDataPtr = (PropertyInputData)Marshal.PtrToStructure(data.output, typeof(PropertyInputData));
+                    PropertyInputData propData = (PropertyInputData)Marshal.PtrToStructure(data.output, typeof(PropertyInputData));
                     string machineName = GetComputerNameForProperty("");
                     if (m_computernameHandleTable[data.uiOperationHandle] != null)
                     {
                         machineName = m_computernameHandleTable[data.uiOperationHandle] as string;
                     }
-                    propDataPtr.computerName = machineName;
+                    propData.computerName = machineName;
 
-                    SaveProperties(propDataPtr, false, 0);
+                    SaveProperties(propData, false, 0);
                 }
                 catch (Exception ex)
                 {
@@ -3069,15 +3069,15 @@ namespace Undelete.API
                     return;
                 }
 
-                PropertyInputData pp = new PropertyInputData();
-                pp.computerName = str;
+                PropertyInputData emptyData = new PropertyInputData();
+                emptyData.computerName = str;
                 if (data.errorCode != 0)
                 {
-                    SaveProperties(pp, false, data.errorCode);
+                    SaveProperties(emptyData, false, data.errorCode);
                     return;
                 }
 
-                SaveProperties(pp, false, 5);
+                SaveProperties(emptyData, false, 5);
             }
         }
 
@@ -3156,9 +3156,9 @@ namespace Undelete.API
                     MatchCollection matches = _regDrives.Matches(str);
                     foreach (Match match in matches)
                     {
-                        _DriveSettingsInputData err = new _DriveSettingsInputData();
-                        err.FromString(match.Groups[1].Value.Trim());
-                        propInputData.IndividualDriveSettings.Add(err);
+                        _DriveSettingsInputData driveSetting = new _DriveSettingsInputData();
+                        driveSetting.FromString(match.Groups[1].Value.Trim());
+                        propInputData.IndividualDriveSettings.Add(driveSetting);
                     }
 
                     propInputData.NumOfFileVersion = input.NumOfFileVersion;
@@ -3235,9 +3235,9 @@ namespace Undelete.API
                         propInputData.computerName.ToUpper() == "LOCALHOST" ||
                         propInputData.computerName.ToUpper() == Environment.GetEnvironmentVariable("COMPUTERNAME").ToUpper())
                     {
-                        if (computerName.ToUpper().ToUpper() == "" ||
-                            computerName.ToUpper().ToUpper() == "LOCALHOST" ||
-                            computerName.ToUpper().ToUpper() == Environment.GetEnvironmentVariable("COMPUTERNAME").ToUpper())
+                        if (computerName.ToUpper() == "" ||
+                            computerName.ToUpper() == "LOCALHOST" ||
+                            computerName.ToUpper() == Environment.GetEnvironmentVariable("COMPUTERNAME").ToUpper())
                         {
                             bReInit = false;
                         }

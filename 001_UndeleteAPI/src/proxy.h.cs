@@ -133,13 +133,13 @@ namespace Undelete.API
 
       // Normalises the given name so entries in the dig-deeper table compare equal to later
       // requests for the same machine.
-      String ip = Service.GetComputerNameForProperty(computerName); //to ensure that the digdeeper associated call comes somthing that can be associated with an agnet
+      String machineName = Service.GetComputerNameForProperty(computerName); //to ensure that the digdeeper associated call comes somthing that can be associated with an agnet
 
       if (Input.uiCallNumber == (UInt32)CallType.UEGetDeletedFilesCallType)
       {
         // Records this deep search as the active one for the machine, keyed by its operation
         // handle.
-        Service.m_htDigDeeperJobHandleTable[Input.uiOperationHandle] = ip;
+        Service.m_htDigDeeperJobHandleTable[Input.uiOperationHandle] = machineName;
       }
       else if (Input.uiCallNumber == (UInt32)CallType.UEGetDeletedFilesCallType ||
         Input.uiCallNumber == (UInt32)CallType.UEUndeleteFilesCallType ||
@@ -151,7 +151,7 @@ namespace Undelete.API
         // holds several entries for it.
         foreach (UInt32 iKey in Service.m_htDigDeeperJobHandleTable.Keys)
         {
-          if ((string)Service.m_htDigDeeperJobHandleTable[iKey] == ip)
+          if ((string)Service.m_htDigDeeperJobHandleTable[iKey] == machineName)
           {
             key = iKey;
             found = true;
@@ -162,7 +162,7 @@ namespace Undelete.API
         if (found)
         {
           //send a cancellation to any other digdeeper search operation because this one pre-empts (e.g. it is the same)
-          CancelOperation(ip, key);
+          CancelOperation(machineName, key);
         }
       }
       return _StartOperation(input);
