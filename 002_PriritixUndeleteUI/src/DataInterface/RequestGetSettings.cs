@@ -41,39 +41,39 @@ namespace Priritix.Undelete.UI.DataInterface
             // the previous value, or null if no reply has succeeded yet.
             if (data.output != IntPtr.Zero && data.errorCode == 0)
             {
-                PropertyInputData a = (PropertyInputData)Marshal.PtrToStructure(data.output, typeof(PropertyInputData));
+                PropertyInputData properties = (PropertyInputData)Marshal.PtrToStructure(data.output, typeof(PropertyInputData));
                 var output = new UndeleteSettings();
-                output.AutoCommonBinRatio = a.AutoCommonBinRatio;
-                output.AutoCommonBinVolumeSize = a.AutoCommonBinVolumeSize;
+                output.AutoCommonBinRatio = properties.AutoCommonBinRatio;
+                output.AutoCommonBinVolumeSize = properties.AutoCommonBinVolumeSize;
                 // The service reports flags as unsigned integers; only exactly 1 maps to true, so
                 // any other nonzero value reads as false.
-                output.AutoPurge = (a.AutoPurge == 1);
-                output.AutoSizeRecoveryBin = (a.AutoSizeRecoveryBin == 1);       
-                output.BinFullWarning = (a.BinFullWarning == 1);
-                output.CommonBinPath = a.CommonBinPath;
-                output.CommonBinPurgeTimePeriod = a.CommonBinPurgeTimePeriod;
-                output.CommonBinTimedPurge = (a.CommonBinTimedPurge == 1);
-                output.CommonRecoverBin = (a.CommonRecoverBin == 1);
-                output.ConfirmDeletetion = (a.ConfirmDeletetion == 1);
-                output.DisableWhenFull = (a.DisableWhenFull == 1);
-                output.DoNotSaveZeroLengthFiles = (a.DoNotSaveZeroLengthFiles == 1);
-                output.EnableAllDrives = (a.EnableAllDrives == 1);
-				output.EnableBinVirusProtection = (a.EnableBinVirusProtection == 1);
-                output.EnableFileVersionLimit = (a.EnableFileVersionLimit == 1);
-                output.FixedSizeCommonBinRatio = a.FixedSizeCommonBinRatio;
-                output.FixedSizeCommonBinVolumeSize = a.FixedSizeCommonBinVolumeSize;
-                output.NumOfAvailableVersions = a.NumOfAvailableVersions;
-                output.NumOfDrives = a.NumOfDrives;
-                output.NumOfFileVersion = a.NumOfFileVersion;
-                output.NumOfSavedVersions = a.NumOfSavedVersions;
-                output.SaveFileVersions = (a.SaveFileVersions == 1);
-                output.SecureDeleteBin = (a.SecureDeleteBin == 1);
-                output.SecureDeleteMachine = (a.SecureDeleteMachine == 1);
+                output.AutoPurge = (properties.AutoPurge == 1);
+                output.AutoSizeRecoveryBin = (properties.AutoSizeRecoveryBin == 1);       
+                output.BinFullWarning = (properties.BinFullWarning == 1);
+                output.CommonBinPath = properties.CommonBinPath;
+                output.CommonBinPurgeTimePeriod = properties.CommonBinPurgeTimePeriod;
+                output.CommonBinTimedPurge = (properties.CommonBinTimedPurge == 1);
+                output.CommonRecoverBin = (properties.CommonRecoverBin == 1);
+                output.ConfirmDeletetion = (properties.ConfirmDeletetion == 1);
+                output.DisableWhenFull = (properties.DisableWhenFull == 1);
+                output.DoNotSaveZeroLengthFiles = (properties.DoNotSaveZeroLengthFiles == 1);
+                output.EnableAllDrives = (properties.EnableAllDrives == 1);
+				output.EnableBinVirusProtection = (properties.EnableBinVirusProtection == 1);
+                output.EnableFileVersionLimit = (properties.EnableFileVersionLimit == 1);
+                output.FixedSizeCommonBinRatio = properties.FixedSizeCommonBinRatio;
+                output.FixedSizeCommonBinVolumeSize = properties.FixedSizeCommonBinVolumeSize;
+                output.NumOfAvailableVersions = properties.NumOfAvailableVersions;
+                output.NumOfDrives = properties.NumOfDrives;
+                output.NumOfFileVersion = properties.NumOfFileVersion;
+                output.NumOfSavedVersions = properties.NumOfSavedVersions;
+                output.SaveFileVersions = (properties.SaveFileVersions == 1);
+                output.SecureDeleteBin = (properties.SecureDeleteBin == 1);
+                output.SecureDeleteMachine = (properties.SecureDeleteMachine == 1);
                 // Extension lists arrive as one pipe-delimited string and are split back into
                 // items, mirroring the join in RequestSaveSettings.
-                output.AvailableFileVersionList = GetListOfExtensions(a.AvailableFileVersionList);
-                output.DriveSettings = GetDriveSettings(a.IndividualDriveSettings);
-                output.SavedFileVersionsList = GetListOfExtensions(a.SavedFileVersionsList);
+                output.AvailableFileVersionList = GetListOfExtensions(properties.AvailableFileVersionList);
+                output.DriveSettings = GetDriveSettings(properties.IndividualDriveSettings);
+                output.SavedFileVersionsList = GetListOfExtensions(properties.SavedFileVersionsList);
 
                 _settings = output;
             }
