@@ -30,22 +30,22 @@ namespace Priritix.Undelete.UI.DataInterface
         }
         public override uint PerformRequestAux(string computerName, FilterInfo info, HandleCallBackData callback)
         {
-            GetDeletedFileListInputData i = default(GetDeletedFileListInputData);
+            GetDeletedFileListInputData input = default(GetDeletedFileListInputData);
             // An empty computer name on the filter falls back to the computer passed to the
             // request.
-            i.ComputerName = info.ComputerName == "" ? computerName : info.ComputerName;
-            i.ApplicationNameFilter = info.AppName;
-            i.FileNameFilter = info.FileName;
-            i.OwnedBy = "";
-            i.ParentDirectory = info.ParentDirectory;
-            i.TimeFilter = info.Time;
-            i.SearchEntireComputer = (uint)(info.SearchEntireComputer ? 1 : 0);
-            i.IncludeSubfolder = (uint)(info.IncludeSubfolders ? 1 : 0);
+            input.ComputerName = info.ComputerName == "" ? computerName : info.ComputerName;
+            input.ApplicationNameFilter = info.AppName;
+            input.FileNameFilter = info.FileName;
+            input.OwnedBy = "";
+            input.ParentDirectory = info.ParentDirectory;
+            input.TimeFilter = info.Time;
+            input.SearchEntireComputer = (uint)(info.SearchEntireComputer ? 1 : 0);
+            input.IncludeSubfolder = (uint)(info.IncludeSubfolders ? 1 : 0);
             // Kept so every file built from later callbacks carries the computer and folder this
             // search was started with.
-            _computerName = i.ComputerName;
-            _fullParentDirectory = i.ParentDirectory;
-            return Service.StartSearchBinCallType(i, callback); 
+            _computerName = input.ComputerName;
+            _fullParentDirectory = input.ParentDirectory;
+            return Service.StartSearchBinCallType(input, callback); 
         }
         #endregion
         #region Task [Request] Method

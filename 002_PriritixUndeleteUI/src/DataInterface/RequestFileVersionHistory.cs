@@ -21,15 +21,15 @@ namespace Priritix.Undelete.UI.DataInterface
         #region Task [Request] Method
         public override uint PerformRequestAux(string computerName, FileVersionHistoryParam param, HandleCallBackData callback)
         {
-            GetFileVersionsInputData i = default(GetFileVersionsInputData);
-            i.ComputerName = computerName;
+            GetFileVersionsInputData input = default(GetFileVersionsInputData);
+            input.ComputerName = computerName;
             // The service needs the full path, so the parent folder and file name are joined
             // first.
-            i.FileName = FileNameHelper.AppendToPathName(param.ParentDirectory, param.FileName);
-            i.FileState = param.State;
+            input.FileName = FileNameHelper.AppendToPathName(param.ParentDirectory, param.FileName);
+            input.FileState = param.State;
             _computerName = computerName;
             _fullParentDirectory = param.ParentDirectory;
-            return Service.StartGetVersionHistoryCallType(i, callback);
+            return Service.StartGetVersionHistoryCallType(input, callback);
         }
         #endregion
         #region Task [Request] Method
