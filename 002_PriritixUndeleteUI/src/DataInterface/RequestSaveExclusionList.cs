@@ -56,7 +56,7 @@ namespace Priritix.Undelete.UI.DataInterface
 
         public override uint PerformRequestAux(string computerName, List<string> vals, HandleCallBackData callback)
         {
-            Guid machineId = Guid.NewGuid();
+            Guid guid = Guid.NewGuid();
 
             var input = new ExclusionListInputData();
 
@@ -66,7 +66,7 @@ namespace Priritix.Undelete.UI.DataInterface
             // The count is taken after de-duplication so it matches the joined string.
             input.NumOfExclusions = (uint)vals.Count;
             input.pExclusionList = ConcatenateExclusions(vals);
-            return Service.StartSetNewExclusionListCallType(machineId, input, callback);
+            return Service.StartSetNewExclusionListCallType(guid, input, callback);
         }
 
         public override void CopyResponseData(OutDataStruct data)

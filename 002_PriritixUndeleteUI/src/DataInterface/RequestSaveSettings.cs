@@ -19,7 +19,7 @@ namespace Priritix.Undelete.UI.DataInterface
       
         public override uint PerformRequestAux(string computerName, UndeleteSettings settings, HandleCallBackData callback)
         {
-            Guid machineId = Guid.NewGuid();
+            Guid guid = Guid.NewGuid();
 
             // Both an empty name and any name recognized as the local machine are sent as
             // "LOCALHOST".
@@ -56,7 +56,7 @@ namespace Priritix.Undelete.UI.DataInterface
             input.SecureDeleteBin = (settings.SecureDeleteBin == true) ? 1u : 0u;
             input.SecureDeleteMachine = (settings.SecureDeleteMachine == true) ? 1u : 0u;
             
-            return Service._StartSetPropertyCallType(machineId, input, callback);
+            return Service._StartSetPropertyCallType(guid, input, callback);
         }
 
 
