@@ -73,7 +73,7 @@ namespace Priritix.Undelete.UI.DataInterface
             // = 12288 and "1,024" becomes 1024.
             string fileSz = multp > 1 ? size.Substring (0, size.Length - 2) : size;
             // Any text that does not parse, including a blank one, gives a size of 0.
-            if (!ulong.TryParse(@fileSz, NumberStyles.Number, CultureInfo.InvariantCulture, out FileSize))
+            if (!ulong.TryParse(fileSz, NumberStyles.Number, CultureInfo.InvariantCulture, out FileSize))
             {
                 FileSize = 0;
             }
