@@ -28,12 +28,12 @@ namespace Priritix.Undelete.UI.ViewModels
         /// Backing delegate for OnChildrenLoaded; the worker threads invoke it directly, so it
         /// holds HandleChildrenLoaded from construction on.
         /// </summary>
-        private NetworkResourceLoadedHandler _periodicRestoreScanFinishedHandler;
+        private NetworkResourceLoadedHandler _childrenLoadedHandler;
 
         public event NetworkResourceLoadedHandler OnChildrenLoaded
         {
-            add { _periodicRestoreScanFinishedHandler += value; }
-            remove { _periodicRestoreScanFinishedHandler -= value; }
+            add { _childrenLoadedHandler += value; }
+            remove { _childrenLoadedHandler -= value; }
         }
 
         /// <summary>
@@ -132,7 +132,7 @@ namespace Priritix.Undelete.UI.ViewModels
                     {
                         List<FileSystemItem> items = ComputerSelection.NetHood.GetComputers(DisplayName);
                         // Raised on the worker thread, so handlers must not touch UI objects directly.
-                        _periodicRestoreScanFinishedHandler(this, new NetworkResourceLoadedEventArg(items, FileSystemObjectType.Computer));
+                        _childrenLoadedHandler(this, new NetworkResourceLoadedEventArg(items, FileSystemObjectType.Computer));
                     }
                     catch (Exception ex)
                     {
@@ -148,7 +148,7 @@ namespace Priritix.Undelete.UI.ViewModels
                     try
                     {
                         List<FileSystemItem> shares = ComputerSelection.NetHood.GetShares(DisplayName);
-                        _periodicRestoreScanFinishedHandler(this, new NetworkResourceLoadedEventArg(shares, FileSystemObjectType.NetworkShare));
+                        _childrenLoadedHandler(this, new NetworkResourceLoadedEventArg(shares, FileSystemObjectType.NetworkShare));
                     }
                     catch (Exception ex)
                     {
