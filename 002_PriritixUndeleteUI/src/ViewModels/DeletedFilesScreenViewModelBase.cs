@@ -101,7 +101,7 @@ namespace Priritix.Undelete.UI.ViewModels
          LogHelper.Log(LogLevel.Trace, String.Format(">> Deleted Files Timer Tick - File Count: {0,4}  Queue: {1,4}", _deletedFiles.Count, _deletedFilesQueue.Count));
 
          // Absolute reason to not process anymore if we've hit the limit
-         if (_deletedFiles.Count >= int.MaxValue)
+         if (_deletedFiles.Count >= AppConstants.MAXIMUM_DELETED_FILES_COUNT)
          {
             CancelSearchOperation();
             return;
@@ -127,7 +127,7 @@ namespace Priritix.Undelete.UI.ViewModels
          var totalFiles = _deletedFiles.Count;
          // Drains every queued batch into one list so the collection is extended in a single
          // AddRange rather than once per batch.
-         while (_deletedFilesQueue.Count > 0 && deletedFilesInQueue.Count + _deletedFiles.Count < int.MaxValue)
+         while (_deletedFilesQueue.Count > 0 && deletedFilesInQueue.Count + _deletedFiles.Count < AppConstants.MAXIMUM_DELETED_FILES_COUNT)
          {
             lock (_queueLock)
             {
@@ -136,7 +136,7 @@ namespace Priritix.Undelete.UI.ViewModels
 
             // If a batch would push the total past int.MaxValue, only enough files to reach it are
             // taken; the rest of that batch is dropped.
-            deletedFilesInQueue.AddRange(totalFiles + deletedFilesQueueItem.DeletedFiles.Count > int.MaxValue ? deletedFilesQueueItem.DeletedFiles.GetRange(0, int.MaxValue - totalFiles) : deletedFilesQueueItem.DeletedFiles);
+            deletedFilesInQueue.AddRange(totalFiles + deletedFilesQueueItem.DeletedFiles.Count > AppConstants.MAXIMUM_DELETED_FILES_COUNT ? deletedFilesQueueItem.DeletedFiles.GetRange(0, AppConstants.MAXIMUM_DELETED_FILES_COUNT - totalFiles) : deletedFilesQueueItem.DeletedFiles);
             totalFiles = _deletedFiles.Count + deletedFilesInQueue.Count;
             LogHelper.Log(LogLevel.Trace, String.Format(">> Deleted Files Timer Tick - Op ID: {0} Add Loop: {1} File Count: {2} Last Call: {3}", deletedFilesQueueItem.OpId, deletedFilesQueueItem.DeletedFiles.Count, totalFiles, deletedFilesQueueItem.LastCall));
          }
@@ -156,7 +156,7 @@ namespace Priritix.Undelete.UI.ViewModels
          // the queue is first in, first out.
          if (deletedFilesQueueItem != null)
          {
-            if (deletedFilesQueueItem.LastCall || _deletedFiles.Count >= int.MaxValue)
+            if (deletedFilesQueueItem.LastCall || _deletedFiles.Count >= AppConstants.MAXIMUM_DELETED_FILES_COUNT)
             {
                LogHelper.Log(LogLevel.Trace, String.Format("Deleted Files - File Count: {0}  Last Call: {1}", _deletedFiles.Count, deletedFilesQueueItem.LastCall));
 
@@ -462,7 +462,7 @@ namespace Priritix.Undelete.UI.ViewModels
                return;
             }
 
-            if (_deletedFiles.Count >= int.MaxValue)
+            if (_deletedFiles.Count >= AppConstants.MAXIMUM_DELETED_FILES_COUNT)
             {
                IsProcessingSearch = false;
                return;

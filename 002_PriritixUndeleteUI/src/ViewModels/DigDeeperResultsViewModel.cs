@@ -89,7 +89,7 @@ namespace Priritix.Undelete.UI.ViewModels
             if (false == IsActive) // buttons won't show if don't test here, it interferes w/someone else's data
                 return;
             // Line 1: Number of files found
-            string lineOne = NumberOfDeletedFiles >= int.MaxValue ? string.Format(Strings.StatusLine_LimitMessage, int.MaxValue) :
+            string lineOne = NumberOfDeletedFiles >= AppConstants.MAXIMUM_DELETED_FILES_COUNT ? string.Format(Strings.StatusLine_LimitMessage, AppConstants.MAXIMUM_DELETED_FILES_COUNT) :
                 String.Format(Strings.Status_Files, NumberOfDeletedFiles);
 
             // Line 2: The Filter
