@@ -626,7 +626,7 @@ namespace Priritix.Undelete.UI.ViewModels
             return;
 
          // Selections of 1000 files or more need confirmation; the user can cancel here.
-         if (_selectedDeletedFiles.Count >= 1000)
+         if (_selectedDeletedFiles.Count >= AppConstants.MIN_NUMBER_OF_FILES_FOR_WARNING)
          {
             if (!ConfirmRestoreOrDelete(true, _selectedDeletedFiles.Count))
                return;
@@ -647,7 +647,7 @@ namespace Priritix.Undelete.UI.ViewModels
          if (!AreOneOrMoreFilesSelected)
             return;
 
-         if (_selectedDeletedFiles.Count >= 1000)
+         if (_selectedDeletedFiles.Count >= AppConstants.MIN_NUMBER_OF_FILES_FOR_WARNING)
          {
             if (!ConfirmRestoreOrDelete(true, _selectedDeletedFiles.Count))
                return;
