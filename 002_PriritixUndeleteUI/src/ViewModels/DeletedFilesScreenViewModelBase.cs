@@ -67,7 +67,7 @@ namespace Priritix.Undelete.UI.ViewModels
 
          _timer = new DispatcherTimer();
          _timer.Tick += TimerOnTick;
-         _timer.Interval = new TimeSpan(0, 0, 0, 0, 100);
+         _timer.Interval = new TimeSpan(0, 0, 0, 0, AppConstants.DELETED_FILES_UI_UPDATE_IN_MILLISECONDS);
 
          _deletedFilesQueue = new Queue<DeletedFilesQueueItem>(2000);
       }
