@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Priritix.Undelete.UI.DataInterface;
 using Priritix.Undelete.UI.Framework;
+using Priritix.Undelete.UI.Utils;
 
 namespace Priritix.Undelete.UI.ViewModels
 {
@@ -48,7 +49,7 @@ namespace Priritix.Undelete.UI.ViewModels
 
         public DeleteFilesQueue(IRestoreFileScreen parent, RequestDeleteFileFromRecoveryBin requestMgr = null)
         {
-            _numFilesInBatch = 10000;
+            _numFilesInBatch = AppConstants.DELETE_QUEUE_BATCH_SIZE;
             _parent = parent;
             _undeleteManager = UndeleteManager.GetInstance();
             _requestDeleteManager = requestMgr == null ? _undeleteManager.RequestDeleteFileFromRecoveryBinManager : requestMgr;
