@@ -157,8 +157,8 @@ namespace Priritix.Undelete.UI.ViewModels
 
             _filesInProgress = new List<DeletedFileViewModel>();
             // Example: 25000 files go out as batches of 10000, 10000 and 5000.
-            int toRestore = (_queue.Count < _numFilesInBatch) ? _queue.Count : _numFilesInBatch;
-            for (int restoreCount = 0; restoreCount < toRestore; restoreCount++)
+            int toDelete = (_queue.Count < _numFilesInBatch) ? _queue.Count : _numFilesInBatch;
+            for (int deleteCount = 0; deleteCount < toDelete; deleteCount++)
             {
                 DeletedFileViewModel file = _queue.Dequeue();
                 _filesInProgress.Add(file);
