@@ -123,7 +123,7 @@ namespace Priritix.Undelete.UI.ViewModels
 
          // The count before this tick's additions tells whether this is the first chunk, so the
          // default selection is set once per search.
-         var filesWereInitiallyCleared = _deletedFiles.Count;
+         var fileCountBeforeTick = _deletedFiles.Count;
          var totalFiles = _deletedFiles.Count;
          // Drains every queued batch into one list so the collection is extended in a single
          // AddRange rather than once per batch.
@@ -144,7 +144,7 @@ namespace Priritix.Undelete.UI.ViewModels
          _deletedFiles.AddRange(deletedFilesInQueue);
 
          // First time/chunk of records, select default item for the Notification Title and Restore text
-         if (filesWereInitiallyCleared == 0 && _deletedFiles.Count > 0)
+         if (fileCountBeforeTick == 0 && _deletedFiles.Count > 0)
          {
             Execute.OnUIThread(UpdateDeletedFilesSelection);
             NotifyAllPropertiesChange();
@@ -496,9 +496,9 @@ namespace Priritix.Undelete.UI.ViewModels
                   files = (List<DeletedFileInfo>)e.Data;
                }
 
-               foreach (DeletedFileInfo pd in files)
+               foreach (DeletedFileInfo fileInfo in files)
                {
-                  deletedFilesQueueItem.DeletedFiles.Add(new DeletedFileViewModel(pd));
+                  deletedFilesQueueItem.DeletedFiles.Add(new DeletedFileViewModel(fileInfo));
                }
             }
 
