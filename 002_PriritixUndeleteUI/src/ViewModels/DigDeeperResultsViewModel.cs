@@ -96,8 +96,8 @@ namespace Priritix.Undelete.UI.ViewModels
             String lineTwo = null;
             if (null != _lastFilter)
             {
-                string dilg = _lastFilter.ToString();
-                if (dilg.Length > 0)
+                string filterText = _lastFilter.ToString();
+                if (filterText.Length > 0)
                 {
                     lineTwo = _lastFilter.ToString();
                 }
