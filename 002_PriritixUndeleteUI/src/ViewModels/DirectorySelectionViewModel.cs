@@ -316,9 +316,7 @@ namespace Priritix.Undelete.UI.ViewModels
             get
             {
                 // DebugInfo always returns an empty string.
-                String dbg = String.Empty;                
-                
-                return dbg;
+                return String.Empty;
             }
         }
         #endregion
