@@ -144,7 +144,7 @@ namespace Priritix.Undelete.UI.ViewModels
                 }
 
                 // A uint is never below zero, so only the upper clamp acts: 150 is stored as 100.
-                _settings.PercentOfFreeSpace = (uint)(value < 0 ? 0 : value > 100 ? 100 : value);
+                _settings.PercentOfFreeSpace = value < 0 ? 0 : value > 100 ? 100 : value;
                 // Every property is raised because bin size, percent texts and bar widths all
                 // derive from this value.
                 NotifyAllPropertiesChange();
@@ -356,7 +356,7 @@ namespace Priritix.Undelete.UI.ViewModels
 
                 // Same clamp and notification as the free-space percent, so either mode redraws
                 // the whole view.
-                _settings.PercentOfTotalDisk = (uint)(value < 0 ? 0 : value > 100 ? 100 : value);
+                _settings.PercentOfTotalDisk = value < 0 ? 0 : value > 100 ? 100 : value;
                 NotifyAllPropertiesChange();
                 Execute.OnUIThread(ActiveMaxiumumPercentOfFreeSpaceUpdated);
             }
