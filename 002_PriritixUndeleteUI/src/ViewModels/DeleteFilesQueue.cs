@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Priritix.Undelete.UI.DataInterface;
 using Priritix.Undelete.UI.Framework;
+using Priritix.Undelete.UI.Utils;
 
 namespace Priritix.Undelete.UI.ViewModels
 {
@@ -48,7 +49,7 @@ namespace Priritix.Undelete.UI.ViewModels
 
         public DeleteFilesQueue(IRestoreFileScreen parent, RequestDeleteFileFromRecoveryBin requestMgr = null)
         {
-            _numFilesInBatch = 10000;
+            _numFilesInBatch = AppConstants.DELETE_QUEUE_BATCH_SIZE;
             _parent = parent;
             _undeleteManager = UndeleteManager.GetInstance();
             _requestDeleteManager = requestMgr == null ? _undeleteManager.RequestDeleteFileFromRecoveryBinManager : requestMgr;
@@ -156,8 +157,8 @@ namespace Priritix.Undelete.UI.ViewModels
 
             _filesInProgress = new List<DeletedFileViewModel>();
             // Example: 25000 files go out as batches of 10000, 10000 and 5000.
-            int toRestore = (_queue.Count < _numFilesInBatch) ? _queue.Count : _numFilesInBatch;
-            for (int restoreCount = 0; restoreCount < toRestore; restoreCount++)
+            int toDelete = (_queue.Count < _numFilesInBatch) ? _queue.Count : _numFilesInBatch;
+            for (int deleteCount = 0; deleteCount < toDelete; deleteCount++)
             {
                 DeletedFileViewModel file = _queue.Dequeue();
                 _filesInProgress.Add(file);

@@ -67,7 +67,7 @@ namespace Priritix.Undelete.UI.ViewModels
 
          _timer = new DispatcherTimer();
          _timer.Tick += TimerOnTick;
-         _timer.Interval = new TimeSpan(0, 0, 0, 0, 100);
+         _timer.Interval = new TimeSpan(0, 0, 0, 0, AppConstants.DELETED_FILES_UI_UPDATE_IN_MILLISECONDS);
 
          _deletedFilesQueue = new Queue<DeletedFilesQueueItem>(2000);
       }
@@ -101,7 +101,7 @@ namespace Priritix.Undelete.UI.ViewModels
          LogHelper.Log(LogLevel.Trace, String.Format(">> Deleted Files Timer Tick - File Count: {0,4}  Queue: {1,4}", _deletedFiles.Count, _deletedFilesQueue.Count));
 
          // Absolute reason to not process anymore if we've hit the limit
-         if (_deletedFiles.Count >= int.MaxValue)
+         if (_deletedFiles.Count >= AppConstants.MAXIMUM_DELETED_FILES_COUNT)
          {
             CancelSearchOperation();
             return;
@@ -123,11 +123,11 @@ namespace Priritix.Undelete.UI.ViewModels
 
          // The count before this tick's additions tells whether this is the first chunk, so the
          // default selection is set once per search.
-         var filesWereInitiallyCleared = _deletedFiles.Count;
+         var fileCountBeforeTick = _deletedFiles.Count;
          var totalFiles = _deletedFiles.Count;
          // Drains every queued batch into one list so the collection is extended in a single
          // AddRange rather than once per batch.
-         while (_deletedFilesQueue.Count > 0 && deletedFilesInQueue.Count + _deletedFiles.Count < int.MaxValue)
+         while (_deletedFilesQueue.Count > 0 && deletedFilesInQueue.Count + _deletedFiles.Count < AppConstants.MAXIMUM_DELETED_FILES_COUNT)
          {
             lock (_queueLock)
             {
@@ -136,7 +136,7 @@ namespace Priritix.Undelete.UI.ViewModels
 
             // If a batch would push the total past int.MaxValue, only enough files to reach it are
             // taken; the rest of that batch is dropped.
-            deletedFilesInQueue.AddRange(totalFiles + deletedFilesQueueItem.DeletedFiles.Count > int.MaxValue ? deletedFilesQueueItem.DeletedFiles.GetRange(0, int.MaxValue - totalFiles) : deletedFilesQueueItem.DeletedFiles);
+            deletedFilesInQueue.AddRange(totalFiles + deletedFilesQueueItem.DeletedFiles.Count > AppConstants.MAXIMUM_DELETED_FILES_COUNT ? deletedFilesQueueItem.DeletedFiles.GetRange(0, AppConstants.MAXIMUM_DELETED_FILES_COUNT - totalFiles) : deletedFilesQueueItem.DeletedFiles);
             totalFiles = _deletedFiles.Count + deletedFilesInQueue.Count;
             LogHelper.Log(LogLevel.Trace, String.Format(">> Deleted Files Timer Tick - Op ID: {0} Add Loop: {1} File Count: {2} Last Call: {3}", deletedFilesQueueItem.OpId, deletedFilesQueueItem.DeletedFiles.Count, totalFiles, deletedFilesQueueItem.LastCall));
          }
@@ -144,7 +144,7 @@ namespace Priritix.Undelete.UI.ViewModels
          _deletedFiles.AddRange(deletedFilesInQueue);
 
          // First time/chunk of records, select default item for the Notification Title and Restore text
-         if (filesWereInitiallyCleared == 0 && _deletedFiles.Count > 0)
+         if (fileCountBeforeTick == 0 && _deletedFiles.Count > 0)
          {
             Execute.OnUIThread(UpdateDeletedFilesSelection);
             NotifyAllPropertiesChange();
@@ -156,7 +156,7 @@ namespace Priritix.Undelete.UI.ViewModels
          // the queue is first in, first out.
          if (deletedFilesQueueItem != null)
          {
-            if (deletedFilesQueueItem.LastCall || _deletedFiles.Count >= int.MaxValue)
+            if (deletedFilesQueueItem.LastCall || _deletedFiles.Count >= AppConstants.MAXIMUM_DELETED_FILES_COUNT)
             {
                LogHelper.Log(LogLevel.Trace, String.Format("Deleted Files - File Count: {0}  Last Call: {1}", _deletedFiles.Count, deletedFilesQueueItem.LastCall));
 
@@ -462,7 +462,7 @@ namespace Priritix.Undelete.UI.ViewModels
                return;
             }
 
-            if (_deletedFiles.Count >= int.MaxValue)
+            if (_deletedFiles.Count >= AppConstants.MAXIMUM_DELETED_FILES_COUNT)
             {
                IsProcessingSearch = false;
                return;
@@ -496,9 +496,9 @@ namespace Priritix.Undelete.UI.ViewModels
                   files = (List<DeletedFileInfo>)e.Data;
                }
 
-               foreach (DeletedFileInfo pd in files)
+               foreach (DeletedFileInfo fileInfo in files)
                {
-                  deletedFilesQueueItem.DeletedFiles.Add(new DeletedFileViewModel(pd));
+                  deletedFilesQueueItem.DeletedFiles.Add(new DeletedFileViewModel(fileInfo));
                }
             }
 
@@ -626,7 +626,7 @@ namespace Priritix.Undelete.UI.ViewModels
             return;
 
          // Selections of 1000 files or more need confirmation; the user can cancel here.
-         if (_selectedDeletedFiles.Count >= 1000)
+         if (_selectedDeletedFiles.Count >= AppConstants.MIN_NUMBER_OF_FILES_FOR_WARNING)
          {
             if (!ConfirmRestoreOrDelete(true, _selectedDeletedFiles.Count))
                return;
@@ -647,7 +647,7 @@ namespace Priritix.Undelete.UI.ViewModels
          if (!AreOneOrMoreFilesSelected)
             return;
 
-         if (_selectedDeletedFiles.Count >= 1000)
+         if (_selectedDeletedFiles.Count >= AppConstants.MIN_NUMBER_OF_FILES_FOR_WARNING)
          {
             if (!ConfirmRestoreOrDelete(true, _selectedDeletedFiles.Count))
                return;
