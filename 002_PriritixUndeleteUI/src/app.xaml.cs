@@ -496,11 +496,10 @@ namespace Priritix.Undelete.UI
 			}
 
 			var shellView = Container.Get<IShell>();
-			var shellViewModel = (ShellViewModel)shellView;
-			shellViewModel.Load(_productData, _settingsManager);
+			var viewModel = (ShellViewModel)shellView;
+			viewModel.Load(_productData, _settingsManager);
 			MainWindow = windowManager.ShowWindow(shellView, false);
 
-			var viewModel = (ShellViewModel)shellView;
 			var isHomeEdition = _productData.UndeleteEdition == UndeleteEdition.Home ||
 									  _productData.UndeleteEdition == UndeleteEdition.ClientViewer ||
 									  _productData.UndeleteEdition == UndeleteEdition.TrialWithMonitoring;
