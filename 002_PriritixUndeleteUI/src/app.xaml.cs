@@ -266,7 +266,7 @@ namespace Priritix.Undelete.UI
 			}
 
 			// Remote Control
-			_hostName = cmdLineParameters.TryGetValue("-Host", out string hostValue) ? hostValue : "localhost";
+			_hostName = cmdLineParameters.TryGetValue("-Host", out string hostValue) ? hostValue : AppConstants.LocalHost;
 
 			// An unparseable -LogLevel value leaves the current level unchanged.
 			if (cmdLineParameters.TryGetValue("-LogLevel", out string levelValue) &&

@@ -250,7 +250,7 @@ namespace Priritix.Undelete.UI.Utils
         [Conditional("DEBUG")]
         public static void ShowDebug(string message)
         {
-            MessageDialog.ShowDialog("Debug", message, null, MessageDialogImage.None);
+            MessageDialog.ShowDialog(AppConstants.DebugTitle, message, null, MessageDialogImage.None);
         }
 
         [Conditional("DEBUG")]
