@@ -23,7 +23,7 @@ namespace Priritix.Undelete.UI.Framework
         /// <summary>
         /// Starts with an empty handler, so raising the event needs no null check.
         /// </summary>
-        public event EventHandler CanExecuteChanged = (param0, param1) => { };
+        public event EventHandler CanExecuteChanged = (sender, e) => { };
 
         #region Construction
         /// <summary>
