@@ -26,11 +26,11 @@ namespace Priritix.Undelete.UI.Views
 			// cast throws.
 			_viewModel = (DigDeeperCriteriaViewModel) DataContext;
 
-			okButton.Click += (sender2, args2) =>
+			okButton.Click += (sender, args) =>
 			{
 				OKButtonOnClick();
 			};
-			cancelButton.Click += (sender2, args2) => CloseWindow();
+			cancelButton.Click += (sender, args) => CloseWindow();
 
 			// Covers closing by other means, so a later CloseWindow does not close again.
 			ViewHelper.GetWindow(this).Closed += (sender, args) =>
