@@ -73,8 +73,7 @@ namespace Priritix.Undelete.UI.UserControls
 
             //needed to right click it then perform relevant menu operation
             treeView.PreviewMouseRightButtonDown += OnPreviewMouseRightButtonDown;
-            var ctx = treeView.Resources["treeviewContextMenu"];
-            var cm = ctx as ContextMenu;
+            var cm = treeView.Resources["treeviewContextMenu"] as ContextMenu;
             // ShowContextMenu is read only once, here, so setting it after load has no effect.
             // When it is false, no click handlers are wired.
             if (!ShowContextMenu)
