@@ -17,8 +17,8 @@ namespace Priritix.Undelete.UI.UserControls
         /// </summary>
         private static void OnDetailModeChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            var sd = (DriveKeySettingsUserControl)sender;
-            sd.DriveSettingsButton.Visibility = (bool)e.NewValue == true ? Visibility.Collapsed : Visibility.Visible;
+            var control = (DriveKeySettingsUserControl)sender;
+            control.DriveSettingsButton.Visibility = (bool)e.NewValue == true ? Visibility.Collapsed : Visibility.Visible;
         }
 
         public static readonly DependencyProperty IsDetailModeProperty =
