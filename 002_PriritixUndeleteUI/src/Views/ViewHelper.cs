@@ -25,9 +25,9 @@ namespace Priritix.Undelete.UI.Views
             {
                 // Hands the view model a new list on every selection change.
                 var viewModels = new List<DeletedFileViewModel>();
-                foreach (var obj in deletedFilesListView.SelectedItems)
+                foreach (var item in deletedFilesListView.SelectedItems)
                 {
-                    viewModels.Add((DeletedFileViewModel) obj);
+                    viewModels.Add((DeletedFileViewModel) item);
                 }
 
                 viewModel.SelectedDeletedFiles = viewModels;
