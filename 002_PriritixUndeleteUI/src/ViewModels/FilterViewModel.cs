@@ -32,7 +32,7 @@ namespace Priritix.Undelete.UI.ViewModels
         /// Seconds for each time filter; for example 7*24*60*60 = 604800 for the last week, and 0
         /// means no age limit.
         /// </summary>
-        static readonly List<ulong> _timeFilterInSeconds = new List<ulong>() { 0, 1*24*60*60, 1*7*24*60*60 };
+        static readonly List<ulong> _timeFilterInSeconds = new List<ulong>() { 0, AppConstants.SECONDS_IN_ONE_DAY, AppConstants.SECONDS_IN_ONE_WEEK };
         private ObservableCollection<string> _searchLocations = new ObservableCollection<string>();
         private bool _shouldSearchAll = true;
         private TimeFilterValue _timeFilter = TimeFilterValue.PastWeek;

@@ -48,7 +48,7 @@ namespace Priritix.Undelete.UI.ViewModels
             _treeViewModel = new RecoveryBinDirSelectionViewModel(this);
             _treeViewModel.FolderSelected += OnFolderSelected;
 
-            _restoreFilesQueue = new RestoreFilesQueue(this, 10000);
+            _restoreFilesQueue = new RestoreFilesQueue(this, AppConstants.RESTORE_QUEUE_BATCH_SIZE);
             this.IsRestoreToOriginalLocationVisible = true;
            
             ChildScreen = new RecoverFilesChildViewModel(this);
@@ -516,7 +516,7 @@ namespace Priritix.Undelete.UI.ViewModels
 
             // Large selections of 1000 or more files get a second confirmation, even after the
             // optional confirm-deletion dialog has been accepted.
-            if (_selectedDeletedFiles.Count >= 1000)
+            if (_selectedDeletedFiles.Count >= AppConstants.MIN_NUMBER_OF_FILES_FOR_WARNING)
             {
                 if(!ConfirmRestoreOrDelete(false, _selectedDeletedFiles.Count))
                 {

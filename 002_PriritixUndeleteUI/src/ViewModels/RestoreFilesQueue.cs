@@ -153,7 +153,7 @@ namespace Priritix.Undelete.UI.ViewModels
                 {
                     // Only the first 25 failures are listed by name. The rest are counted and
                     // summed up in one line.
-                    if (errorsListed < 25)
+                    if (errorsListed < AppConstants.MAX_FILES_IN_RESTORE_REPORT)
                     {
                         sb.Append('•').Append("  ").Append(file.DeletedFile.Name).Append("  ").AppendLine(string.Format(Properties.Strings.Common_Error_with_code, file.ErrorMessage));
                         ++errorsListed;
