@@ -108,7 +108,7 @@ namespace Priritix.Undelete.UI.ViewModels
             _filesInProgress = new List<RestoreFileQueueItem>();
             // Example: with 7 queued and a batch size of 3, this sends 3, then 3, then 1.
             int count = (_queue.Count < _numFilesInBatch) ? _queue.Count : _numFilesInBatch;
-            for (int count1 = 0; count1 < count; ++count1)
+            for (int i = 0; i < count; ++i)
             {
                 RestoreFileQueueItem next = _queue.Dequeue();
                 _filesInProgress.Add(next);
@@ -265,9 +265,9 @@ namespace Priritix.Undelete.UI.ViewModels
             _parent.NotifyAllPropertiesChange();
         }
 
-        private RestoreFilesQueueBase<DataInterface.FilterInfo, DataInterface.RestoreFileOutput>.RestoreFileQueueItem GetFileThatWasRestored(DataInterface.RestoreFileOutput requestOutput)
+        private RestoreFileQueueItem GetFileThatWasRestored(DataInterface.RestoreFileOutput requestOutput)
         {
-            RestoreFilesQueueBase<DataInterface.FilterInfo, DataInterface.RestoreFileOutput>.RestoreFileQueueItem file = null;
+            RestoreFileQueueItem file = null;
             try
             {
                 // Matches on name and file state. Two in-flight files with the same name and state
@@ -288,7 +288,7 @@ namespace Priritix.Undelete.UI.ViewModels
                 DataInterface.RestoreFileOutput output = (DataInterface.RestoreFileOutput)updateArgs.Data;
                 if (output == null) return;
 
-                RestoreFilesQueueBase<DataInterface.FilterInfo, DataInterface.RestoreFileOutput>.RestoreFileQueueItem file = GetFileThatWasRestored(output);
+                RestoreFileQueueItem file = GetFileThatWasRestored(output);
                 if (file == null) return;
 
                 file.ErrorCode = updateArgs.ErrorCode;
