@@ -130,8 +130,8 @@ namespace Priritix.Undelete.UI.ViewModels
 
                 if (!_drives.Any(drive=> drive.DisplayName == item.Name && drive.ComputerName == item.ComputerName))
                 {
-                    var svc = new FileSystemItemViewModel(FileSystemObjectType.NetworkShare, item.Name, item.IsConnected, item.ComputerName);
-                    var viewItem = new DirectorySelectionNodeViewModel(this, svc, null);
+                    var share = new FileSystemItemViewModel(FileSystemObjectType.NetworkShare, item.Name, item.IsConnected, item.ComputerName);
+                    var viewItem = new DirectorySelectionNodeViewModel(this, share, null);
                     _drives.Add(viewItem);
                     changes = true;
                 }
@@ -144,8 +144,8 @@ namespace Priritix.Undelete.UI.ViewModels
         }
         private void InsertLocalVolume(FileSystemItem item)
         {
-            var v = new FileSystemItemViewModel(FileSystemObjectType.Drive, item.Name, true, item.ComputerName);
-            _drives.Add(new DirectorySelectionNodeViewModel(this, v, null));
+            var volume = new FileSystemItemViewModel(FileSystemObjectType.Drive, item.Name, true, item.ComputerName);
+            _drives.Add(new DirectorySelectionNodeViewModel(this, volume, null));
         }
 
         public override void OnClear()
@@ -191,9 +191,9 @@ namespace Priritix.Undelete.UI.ViewModels
         /// </summary>
         public void RefreshOpenFolders()
         {
-            foreach (var node in _dictOpenNodes.Keys.ToList())
-                if (_dictOpenNodes.ContainsKey(node))
-                    GetDirListingAsync(_dictOpenNodes[node]);
+            foreach (var path in _dictOpenNodes.Keys.ToList())
+                if (_dictOpenNodes.ContainsKey(path))
+                    GetDirListingAsync(_dictOpenNodes[path]);
         }
 
         public override void OnNodeExpanded(DirectorySelectionNodeViewModel node)
@@ -296,8 +296,8 @@ namespace Priritix.Undelete.UI.ViewModels
             if (_dictContextMenuEnabledInfo == null)
                 InitContextMenuEnabledInfo();
 
-            string k = GetContextMenuItemKey(node.IsOnNetworkShare, node.NodeType);
-            return (_dictContextMenuEnabledInfo != null && _dictContextMenuEnabledInfo.ContainsKey(k) && _dictContextMenuEnabledInfo[k].Contains(item));
+            string key = GetContextMenuItemKey(node.IsOnNetworkShare, node.NodeType);
+            return (_dictContextMenuEnabledInfo != null && _dictContextMenuEnabledInfo.ContainsKey(key) && _dictContextMenuEnabledInfo[key].Contains(item));
         }
     }
 }
