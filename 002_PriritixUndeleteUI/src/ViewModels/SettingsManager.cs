@@ -247,9 +247,9 @@ namespace Priritix.Undelete.UI.ViewModels
                     var apiDriveNames = _allSettings.DriveSettings.Select(d => d.DriveLabel).ToList();
                     var currentDriveNames = _drives.Select(d => d.DisplayName).ToList();
                     var removedReferences = _drives.Where(d => !apiDriveNames.Contains(d.DisplayName)).ToList();
-                    foreach (var changedDrive in removedReferences)
+                    foreach (var removedDrive in removedReferences)
                     {
-                        _drives.Remove(changedDrive);
+                        _drives.Remove(removedDrive);
                     }
 
                     var existingDrives = _drives.Where(d => apiDriveNames.Contains(d.DisplayName)).ToList();
