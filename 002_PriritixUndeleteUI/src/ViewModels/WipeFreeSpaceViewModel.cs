@@ -160,26 +160,26 @@ namespace Priritix.Undelete.UI.ViewModels
                     _starting = false;
 
                     WipeProgressInfo progressInfo = null;
-                    var driveWithWipeInProgress = false;
+                    var isAnotherDriveWiping = false;
                     _driveWithWipeInProgress = string.Empty;
 
                     // Output is shared with the request object, so it is only read under its lock.
                     lock (_requestWipeProgress.Lock)
                     {
-                        foreach (var allInfo in _requestWipeProgress.Output)
+                        foreach (var info in _requestWipeProgress.Output)
                         {
                             // Entries with no volume and automatic entries never count. The loop
                             // stops at this drive's entry, so entries after it are not checked:
                             // with current C and output [D, C], both flags are set and the status
                             // is InProgress.
-                            if (!string.IsNullOrEmpty(allInfo.Volume) && allInfo.Volume != _currentDrive.DisplayName && !allInfo.IsAutomatic)
+                            if (!string.IsNullOrEmpty(info.Volume) && info.Volume != _currentDrive.DisplayName && !info.IsAutomatic)
                             {
-                                _driveWithWipeInProgress = allInfo.Volume;
-                                driveWithWipeInProgress = true;
+                                _driveWithWipeInProgress = info.Volume;
+                                isAnotherDriveWiping = true;
                             }
-                            if (allInfo.Volume == _currentDrive.DisplayName && !allInfo.IsAutomatic)
+                            if (info.Volume == _currentDrive.DisplayName && !info.IsAutomatic)
                             {
-                                progressInfo = allInfo;
+                                progressInfo = info;
                                 break;
                             }
                         }
@@ -187,7 +187,7 @@ namespace Priritix.Undelete.UI.ViewModels
 
                     var oldWipeStatus = _currentWipeStatus;
 
-                    if (driveWithWipeInProgress)
+                    if (isAnotherDriveWiping)
                     { _currentWipeStatus = progressInfo != null ? WipeStatus.InProgress : WipeStatus.InProgressOnAnotherDrive; }
                     else
                     { _currentWipeStatus = progressInfo != null ? WipeStatus.InProgress : WipeStatus.NotWiping; }
@@ -205,7 +205,7 @@ namespace Priritix.Undelete.UI.ViewModels
 
                     // Turn on/off timer so we go into progress mode...
                     if ((oldWipeStatus != WipeStatus.InProgress && _currentWipeStatus == WipeStatus.InProgress)
-                        || driveWithWipeInProgress)
+                        || isAnotherDriveWiping)
                     {
                         if (!_progressTimer.IsEnabled)
                         { _progressTimer.Start(); }
