@@ -60,7 +60,7 @@ public class DataLayerTests
         Perform(vols, () => vols.PerformRequest(""));
         Assert.Equal([("Local Disk (C:)", FileSystemObjectType.Drive), ("Local Disk (D:)", FileSystemObjectType.Drive)], vols.Output.Select(v => (v.Name, v.Type)));
 
-        var dirs = M.RequestRecoveryBinDirConcurrentManager;
+        var dirs = M.RequestRecoveryBinDirConcurrentlyManager;
         Perform(dirs, () => dirs.PerformRequest(Docs, Docs, ""));
         Assert.Equal(["sub", "sub2"], dirs.Output(Docs).Select(d => d.Name));
         Assert.False(dirs.IsRequestInProgress(Docs));
@@ -134,7 +134,7 @@ public class DataLayerTests
         Assert.Equal(["keep.txt"], InFolder(Docs).Select(f => f.Name));
 
         // A folder deleted from the bin is gone when its parent is listed again.
-        var dirs = M.RequestRecoveryBinDirConcurrentManager;
+        var dirs = M.RequestRecoveryBinDirConcurrentlyManager;
         const string other = @"Local Disk (C:)\other";
         Perform(dirs, () => dirs.PerformRequest(other, other, ""));
         Assert.Equal(["sub"], dirs.Output(other).Select(d => d.Name));
@@ -295,12 +295,12 @@ public class DataLayerTests
         Assert.Equal(0, Error(create, () => create.PerformRequest(new CreateNewRemoteShareParam(name, "pw", @"\\fileserver\docs", "u"), "")));
         Assert.Equal((name, "fileserver", true, FileSystemObjectType.NetworkShare), (create.Output.Name, create.Output.ComputerName, create.Output.IsConnected, create.Output.Type));
 
-        var list = M.RequestRecoveryBinRecoveryBinNetworkSharesManager;
+        var list = M.RequestRecoveryBinNetworkSharesManager;
         Perform(list, () => list.PerformRequest(""));
         Assert.Contains((name, "fileserver", true), list.Output.Select(s => (s.Name, s.ComputerName, s.IsConnected)));
 
         // RecoverFilesViewModel: reconnect and disconnect go to the share's computer.
-        var reconnect = M.RequestReconnectToNetworkShareMgr;
+        var reconnect = M.RequestReconnectToNetworkShareManager;
         Assert.Equal(0, Error(reconnect, () => reconnect.PerformRequest(new CreateNewRemoteShareParam(name, "u", "pw"), "fileserver")));
         Assert.Equal((name, true), (reconnect.Output.Name, reconnect.Output.IsConnected));
         var disconnect = M.RequestDisconnectNetworkShareManager;
@@ -335,7 +335,7 @@ public class DataLayerTests
     {
         using var r = new Root("C");
         r.Deleted("C/docs/sub", "a.txt", HourAgo);
-        var dirs = M.RequestRecoveryBinDirConcurrentManager;
+        var dirs = M.RequestRecoveryBinDirConcurrentlyManager;
         Perform(dirs, () => dirs.PerformRequest(Docs, Docs, ""));
         Assert.Single(dirs.Output(Docs));
         Directory.Delete(r.At("bin/C/docs"), true);

@@ -36,8 +36,8 @@ namespace Priritix.Undelete.UI.DataInterface
             RequestTopDocumentTypesManager = new RequestTopDocumentTypes(this);
 
             RequestRecoveryBinVolumesManager = new RequestRecoveryBinVolumes(this);
-            RequestRecoveryBinRecoveryBinNetworkSharesManager = new RequestRecoveryBinNetworkShares(this);
-            RequestRecoveryBinDirConcurrentManager = new RequestRecoveryBinDirConcurrently(this);
+            RequestRecoveryBinNetworkSharesManager = new RequestRecoveryBinNetworkShares(this);
+            RequestRecoveryBinDirConcurrentlyManager = new RequestRecoveryBinDirConcurrently(this);
             RequestDeletedFilesConcurrentlyManager = new RequestDeletedFilesConcurrently(this);
             RequestDeletedFilesFromFreeSpaceConcurrentlyManager = new RequestDeletedFilesFromFreeSpaceConcurrently(this);
             RequestFileVersionHistoryManager = new RequestFileVersionHistory(this);
@@ -55,7 +55,7 @@ namespace Priritix.Undelete.UI.DataInterface
 
             RequestCreateNewNetworkShareManager = new RequestCreateNewNetworkShare(this);
             RequestDisconnectNetworkShareManager = new RequestDisconnectNetworkShare(this);
-            RequestReconnectToNetworkShareMgr = new RequestReconnectToNetworkShare(this);
+            RequestReconnectToNetworkShareManager = new RequestReconnectToNetworkShare(this);
 
             RequestWipeFreeSpaceManager = new RequestWipeFreeSpace(this);
             RequestWipeFreeSpaceProgressManager = new RequestWipeFreeSpaceProgress(this);
@@ -94,8 +94,8 @@ namespace Priritix.Undelete.UI.DataInterface
         public RequestTopDocumentTypes RequestTopDocumentTypesManager { get; private set; }
 
         public RequestRecoveryBinVolumes RequestRecoveryBinVolumesManager { get; private set; }
-        public RequestRecoveryBinNetworkShares RequestRecoveryBinRecoveryBinNetworkSharesManager { get; private set; }
-        public RequestRecoveryBinDirConcurrently RequestRecoveryBinDirConcurrentManager { get; private set; }
+        public RequestRecoveryBinNetworkShares RequestRecoveryBinNetworkSharesManager { get; private set; }
+        public RequestRecoveryBinDirConcurrently RequestRecoveryBinDirConcurrentlyManager { get; private set; }
         public RequestDeletedFilesConcurrently RequestDeletedFilesConcurrentlyManager { get; private set; }
         public RequestDeletedFilesFromFreeSpaceConcurrently RequestDeletedFilesFromFreeSpaceConcurrentlyManager { get; private set; }
         public RequestFileVersionHistory RequestFileVersionHistoryManager { get; private set; }
@@ -113,7 +113,7 @@ namespace Priritix.Undelete.UI.DataInterface
 
         public RequestCreateNewNetworkShare RequestCreateNewNetworkShareManager { get; private set; }
         public RequestDisconnectNetworkShare RequestDisconnectNetworkShareManager { get; private set; }
-        public RequestReconnectToNetworkShare RequestReconnectToNetworkShareMgr { get; private set; }
+        public RequestReconnectToNetworkShare RequestReconnectToNetworkShareManager { get; private set; }
 
         public RequestWipeFreeSpace RequestWipeFreeSpaceManager { get; private set; }
         public RequestWipeFreeSpaceProgress RequestWipeFreeSpaceProgressManager { get; private set; }

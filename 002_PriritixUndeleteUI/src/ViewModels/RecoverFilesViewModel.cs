@@ -54,7 +54,7 @@ namespace Priritix.Undelete.UI.ViewModels
             ChildScreen = new RecoverFilesChildViewModel(this);
 
             _requestVolumes = UndeleteManager.GetInstance().RequestRecoveryBinVolumesManager;
-            _requestNetworkShares = UndeleteManager.GetInstance().RequestRecoveryBinRecoveryBinNetworkSharesManager;
+            _requestNetworkShares = UndeleteManager.GetInstance().RequestRecoveryBinNetworkSharesManager;
 
             _requestVolumes.OnUpdatedData += HandleNewVolumeData;
             _requestNetworkShares.OnUpdatedData += HandleNewNetworkShareData;
@@ -62,7 +62,7 @@ namespace Priritix.Undelete.UI.ViewModels
             _undeleteManager.RequestDeleteDirectoryFromRecoveryBinManager.OnUpdatedData += HandleDeleteDirectory;
             _undeleteManager.RequestCreateNewNetworkShareManager.OnUpdatedData += HandleNetworkShareCreated;
             _undeleteManager.RequestDisconnectNetworkShareManager.OnUpdatedData += HandleDisconnectShare;
-            _undeleteManager.RequestReconnectToNetworkShareMgr.OnUpdatedData += HandleReconnectShare;
+            _undeleteManager.RequestReconnectToNetworkShareManager.OnUpdatedData += HandleReconnectShare;
           
             _timerRefreshVolumes = new DispatcherTimer {Interval = new TimeSpan(0, 0, VOLUME_REFRESH_SECONDS)};
             _timerRefreshVolumes.Tick += VolumeRefreshTick;
@@ -197,9 +197,9 @@ namespace Priritix.Undelete.UI.ViewModels
                             // The request manager's Output is read under its lock, since the
                             // response may be written on another thread while this runs on the UI
                             // thread.
-                            lock (_undeleteManager.RequestReconnectToNetworkShareMgr.Lock)
+                            lock (_undeleteManager.RequestReconnectToNetworkShareManager.Lock)
                             {
-                                newShare = _undeleteManager.RequestReconnectToNetworkShareMgr.Output;
+                                newShare = _undeleteManager.RequestReconnectToNetworkShareManager.Output;
                             }
 
                             // The request can succeed while the share still fails to connect. Both
@@ -402,7 +402,7 @@ namespace Priritix.Undelete.UI.ViewModels
 
             if (_undeleteManager.RemoteControlManager.IsCurrentComputerLocal())
             {
-                _undeleteManager.RequestRecoveryBinRecoveryBinNetworkSharesManager.PerformRequest("");
+                _undeleteManager.RequestRecoveryBinNetworkSharesManager.PerformRequest("");
             }
 
         }
@@ -692,7 +692,7 @@ namespace Priritix.Undelete.UI.ViewModels
                 CreateNewRemoteShareParam param = new CreateNewRemoteShareParam(
                     shareFolder.FileSystemObject.DisplayName, connectAsDialog.UserName, connectAsDialog.Password);
 
-                _undeleteManager.RequestReconnectToNetworkShareMgr.PerformRequest(param, shareFolder.FileSystemObject.ComputerName);
+                _undeleteManager.RequestReconnectToNetworkShareManager.PerformRequest(param, shareFolder.FileSystemObject.ComputerName);
             }
         }
 

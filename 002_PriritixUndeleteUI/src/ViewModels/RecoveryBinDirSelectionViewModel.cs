@@ -34,7 +34,7 @@ namespace Priritix.Undelete.UI.ViewModels
             : base(false)
         {
             _parent = parentViewModel;
-            _requestDirectories = UndeleteManager.GetInstance().RequestRecoveryBinDirConcurrentManager;
+            _requestDirectories = UndeleteManager.GetInstance().RequestRecoveryBinDirConcurrentlyManager;
             _dictOpenNodes = new Dictionary<string, DirectorySelectionNodeViewModel>();
             _requestDirectories.OnUpdatedData += HandleNewDirectoryData;
         }
