@@ -509,7 +509,7 @@ namespace Priritix.Undelete.UI
 			}
 			else if (_commandAction == CommandAction.EmptyRecoveryBin)
 			{
-				viewModel.ShowChangeSettings2(true);
+				viewModel.ShowChangeSettings(true);
 			}
 			else if (_commandAction == CommandAction.Settings)
 			{

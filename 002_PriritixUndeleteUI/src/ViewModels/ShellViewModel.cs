@@ -86,7 +86,7 @@ namespace Priritix.Undelete.UI.ViewModels
         /// <summary>
         /// Shows the change-settings screen and, when asked, starts emptying every recovery bin.
         /// </summary>
-        public void ShowChangeSettings2(bool emptyRecoveryBins)
+        public void ShowChangeSettings(bool emptyRecoveryBins)
         {
             ShowChangeSettings();
             if (emptyRecoveryBins)
