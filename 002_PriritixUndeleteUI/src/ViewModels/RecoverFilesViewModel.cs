@@ -454,8 +454,8 @@ namespace Priritix.Undelete.UI.ViewModels
 
             // A count at Int32.MaxValue or above shows the limit message instead of the exact
             // number.
-            string left = NumberOfDeletedFiles >= Int32.MaxValue ?
-                                      string.Format(Strings.StatusLine_LimitMessage, Int32.MaxValue) :
+            string left = NumberOfDeletedFiles >= AppConstants.MAXIMUM_DELETED_FILES_COUNT ?
+                                      string.Format(Strings.StatusLine_LimitMessage, AppConstants.MAXIMUM_DELETED_FILES_COUNT) :
                                       string.Format(Strings.Status_Files, NumberOfDeletedFiles);
 
             // In folder mode the status shows the current folder. In search mode it shows the last
